@@ -1,0 +1,6 @@
+using UnityEngine;
+
+#pragma warning disable 0108
+[ExecuteInEditMode]
+public class DepthSort : MonoBehaviour {
+}

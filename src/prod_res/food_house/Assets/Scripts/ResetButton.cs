@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+public class ResetButton : MonoBehaviour 
+{
+
+	public void onClick()
+	{
+        Storage.ClearAll();
+        GameController.Init();
+        SceneManager.LoadScene("map");
+    }	
+	
+}
