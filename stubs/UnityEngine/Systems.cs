@@ -58,6 +58,7 @@ namespace UnityEngine
             mousePosition = position;
             mouseDown = phase == TouchPhase.Began; mouseUp = phase == TouchPhase.Ended; mouseHeld = phase != TouchPhase.Ended;
         }
+        public static void SetMouse(Vector3 position) => mousePosition = position;
         public static void SetKeyDown(KeyCode k) => keysDown.Add(k);
         internal static void EndFrame() { frameTouches = new Touch[0]; keysDown.Clear(); mouseDown = mouseUp = mouseHeld = false; }
     }
@@ -127,6 +128,8 @@ namespace UnityEngine
 
     public static partial class Debug
     {
+        // Where the log goes: standard output unless the host says otherwise.
+        public static TextWriter output = Console.Out;
         public static void Log(object message) => Write(message?.ToString() ?? "Null", "", LogType.Log);
         public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
@@ -136,8 +139,8 @@ namespace UnityEngine
         public static void ClearDeveloperConsole() { }
         static void Write(string message, string stack, LogType type)
         {
-            Console.Out.WriteLine(type == LogType.Log ? message : type + ": " + message + (stack != "" ? "\n" + stack : ""));
-            try { Application.Log(message, stack, type); } catch (Exception e) { Console.Out.WriteLine("log handler failed: " + e.Message); }
+            output.WriteLine(type == LogType.Log ? message : type + ": " + message + (stack != "" ? "\n" + stack : ""));
+            try { Application.Log(message, stack, type); } catch (Exception e) { output.WriteLine("log handler failed: " + e.Message); }
         }
     }
 
@@ -341,27 +344,31 @@ namespace UnityEngine
     }
     public partial class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
 
-    // A real HTTP GET, read by the game's coroutines through isDone/progress/error/bytes.
+    // A real HTTP GET, made when the request is created; the game's coroutines read isDone/progress/error/bytes.
     public partial class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
-        readonly System.Threading.Tasks.Task<byte[]> task;
-        public WWW(string url) { this.url = url; task = Get(url); }
-        static async System.Threading.Tasks.Task<byte[]> Get(string url)
+        readonly byte[] data = new byte[0];
+        public WWW(string url)
         {
-            using (var response = await client.GetAsync(url))
+            this.url = url;
+            try
             {
-                response.EnsureSuccessStatusCode();
-                return await response.Content.ReadAsByteArrayAsync();
+                using (var response = client.GetAsync(url).GetAwaiter().GetResult())
+                {
+                    response.EnsureSuccessStatusCode();
+                    data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+                }
             }
+            catch (Exception e) when (e is HttpRequestException || e is System.Threading.Tasks.TaskCanceledException) { error = e.Message; }
         }
         public string url { get; }
-        public bool isDone => task.IsCompleted;
-        public float progress => isDone ? 1f : 0.5f;
-        public string error => !task.IsCompleted ? null : task.IsFaulted ? task.Exception.GetBaseException().Message : null;
-        public byte[] bytes => task.IsCompletedSuccessfully ? task.Result : new byte[0];
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
-        public override bool keepWaiting => !isDone;
+        public bool isDone => true;
+        public float progress => 1f;
+        public string error { get; }
+        public byte[] bytes => data;
+        public string text => System.Text.Encoding.UTF8.GetString(data);
+        public override bool keepWaiting => false;
         public void Dispose() { }
     }
 }
