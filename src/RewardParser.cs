@@ -123,7 +123,7 @@ public class RewardParser : MonoBehaviour
             return false;
         }
 
-        if (item.type == CollectionItemType.collection) {
+        if (item.type == ItemType.collectable) {
             return true;
         }
 

@@ -215,6 +215,7 @@ namespace UnityEngine
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 e) => localRotation = localRotation * Quaternion.Euler(e);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis * angle);
 
         public Transform Find(string path)
         {

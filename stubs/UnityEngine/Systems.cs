@@ -208,9 +208,12 @@ namespace UnityEngine
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
+    public enum SpriteDrawMode { Simple, Sliced, Tiled }
     public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite;
+        public SpriteDrawMode drawMode;
+        public Vector2 size;
         public Color color = Color.white;
         public bool flipX, flipY;
         public override Bounds bounds
@@ -273,6 +276,7 @@ namespace UnityEngine
     }
     public static partial class Physics
     {
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) => RaycastAll(new Ray(origin, direction));
         // Hits every active box collider whose box (the renderer's bounds) the ray passes through, nearest first.
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity) =>
             Host.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<BoxCollider>()).Where(c => c.enabled)
@@ -281,13 +285,17 @@ namespace UnityEngine
                 .OrderBy(h => h.distance).ToArray();
     }
 
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
     public enum RigidbodyConstraints { None = 0, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64 }
     public partial class Rigidbody : Component
     {
         public bool isKinematic, useGravity = true;
         public float mass = 1f;
-        public Vector3 velocity;
+        public Vector3 velocity, angularVelocity;
         public RigidbodyConstraints constraints;
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += force / mass;
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += torque / mass;
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
     }
     public partial class Rigidbody2D : Component
     {
@@ -302,6 +310,7 @@ namespace UnityEngine
         public struct MainModule { internal ParticleSystem ps; public float duration => ps.duration; }
         public float duration = 1f;
         public bool isPlaying { get; private set; }
+        public int particleCount => 0;
         public MainModule main => new MainModule { ps = this };
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;

@@ -92,7 +92,7 @@ namespace UnityEngine.EventSystems
         // UI under a screen position: each active raycast target of a canvas whose screen rect holds it, top-most first.
         public void RaycastAll(PointerEventData data, List<RaycastResult> results)
         {
-            foreach (var g in Host.SceneObjects().Reverse().Where(g => g.activeInHierarchy && g.GetComponentInParent<UI.Canvas>() != null))
+            foreach (var g in Host.SceneObjects().Reverse().Where(g => g.activeInHierarchy && g.GetComponentInParent<Canvas>() != null))
             {
                 var graphic = g.GetComponent<UI.Graphic>();
                 if (graphic == null || !graphic.enabled || !graphic.raycastTarget || !(g.transform is RectTransform rt)) continue;
@@ -114,6 +114,19 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine
 {
+    public partial class Canvas : Behaviour
+    {
+        public int sortingOrder;
+        public bool overrideSorting;
+        public Camera worldCamera;
+        public static void ForceUpdateCanvases() { }
+    }
+    public partial class CanvasRenderer : Component
+    {
+        float alpha = 1f;
+        public void SetAlpha(float a) => alpha = a;
+        public float GetAlpha() => alpha;
+    }
     public partial class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
@@ -125,12 +138,6 @@ namespace UnityEngine.UI
 {
     using UnityEngine.Events;
 
-    public partial class Canvas : Behaviour
-    {
-        public int sortingOrder;
-        public bool overrideSorting;
-        public Camera worldCamera;
-    }
     public partial class CanvasScaler : UIBehaviour { }
 
     public abstract partial class Graphic : UIBehaviour
@@ -138,6 +145,9 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
+        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
+        // The fade is not drawn here: the alpha is set at once.
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
     }
     public abstract partial class MaskableGraphic : Graphic { }
 

@@ -204,7 +204,7 @@ public static class Storage{
 				if(potion.hasExpired()) {
 					removeActivePotion(potion);
 				}
-				else if(potion.type == PotionType.ENERGY)
+				else if(potion.type == PotionType.energy)
 				{
 					DateTime potion_time_to_use = DateTime.Now;
 					if(potion_time_to_use > potion.expirationDate) potion_time_to_use = potion.expirationDate;
@@ -990,7 +990,7 @@ public static class Storage{
 			TimeSpan ts = TimeSpan.FromSeconds(energyRemaining * SECONDS_PER_UPDATE + plusMinutes);
 			foreach(Potion potion in ActivePotions) 
 			{
-				if(potion.type == PotionType.ENERGY)
+				if(potion.type == PotionType.energy)
 				{
 					int energy_time_remaining = (int)(potion.TimeRemaining.TotalSeconds / 60) * Storage.POTION_ENERGY_PER_UPDATE;
 					if(energy_time_remaining >= energyRemaining)

@@ -185,7 +185,7 @@ public class MapController : MonoBehaviour
         HighLightPortal(-1, false);
     }
 
-    internal void HighLightPortal(int a_arrowPortal, bool a_centerOnPortal, int a_land = -1)
+    internal void HighLightPortal(int a_arrowPortal, bool a_centerOnPortal = true, int a_land = -1)
     {
         Debug.Log("HighLightPortal");
         if (a_land == -1)
@@ -254,7 +254,7 @@ public class MapController : MonoBehaviour
     }
 
 
-    internal float centerOnPortal(int a_index, bool a_tween, int a_land = -1)
+    internal float centerOnPortal(int a_index, bool a_tween = true, int a_land = -1)
     {
         if (a_land == -1)
         {

@@ -43,7 +43,7 @@ public class LevelStartScreen : MonoBehaviour
 
         HiddenObjectGame.scene_id = _portalID;
 
-        DifficultySettings diff = new DifficultySettings(a_portalID, Storage.CurrentLand);
+        DifficultySettings diff = new DifficultySettings(a_portalID, Storage.CurrentLand, false);
 
         string playMode = string.Empty;
         _recommendedPortal = Storage.getRandomPortalWithItems(_portalID);

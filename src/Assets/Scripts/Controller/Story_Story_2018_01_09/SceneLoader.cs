@@ -97,7 +97,7 @@ public class SceneLoader
 
         foreach (Item item in itemsDictionary.Values)
         {
-            items.Add(item);
+            this.items.Add(item);
         }
 
         sortItemsBySize();

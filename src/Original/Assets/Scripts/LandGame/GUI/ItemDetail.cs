@@ -120,7 +120,7 @@ public class ItemDetail : MonoBehaviour
 				show_not_findable_text = false;
 			}
 
-			if(_collectionItem.type != ItemType.collectible && _collectionItem.type != ItemType.missionitem)
+			if(_collectionItem.type != ItemType.collectable && _collectionItem.type != ItemType.missionitem)
 			{
 				show_not_findable_text = false;
 			}

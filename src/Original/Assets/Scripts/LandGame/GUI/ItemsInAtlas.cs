@@ -44,7 +44,7 @@ public class ItemsInAtlas : MonoBehaviour
         }
     }
 
-    public Sprite getItemSprite(string a_id, bool a_isMini)
+    public Sprite getItemSprite(string a_id, bool a_isMini = false)
     {
         if(a_isMini == true)
         {

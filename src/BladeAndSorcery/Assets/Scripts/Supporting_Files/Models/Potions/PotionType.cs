@@ -1,0 +1,7 @@
+public enum PotionType
+{
+    unknown,
+    energy,
+    luck,
+    coins
+}

@@ -1,0 +1,6 @@
+public enum SearchMode
+{
+    images,
+    shadows,
+    words
+}
