@@ -1,0 +1,137 @@
+// The Player: plays the engine's part for the game's code. It registers a builder for each scene the game
+// loads, sets the identity, data paths and screen, runs frames at a fixed step and reads commands:
+//   click NAME [N] | touch X Y | key escape | wait SECONDS | show | quit
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class Player
+{
+    public const float FrameTime = 1f / 30f;
+    public bool Ended => Host.quitRequested;
+
+    public static void Main(string[] args)
+    {
+        var player = new Player(args, Console.Out);
+        string line;
+        while (!player.Ended && (line = Console.ReadLine()) != null) player.Command(line);
+        player.Quit();
+    }
+
+    // args: [--scene NAME] [--data DIR]
+    public Player(string[] args, TextWriter output)
+    {
+        Debug.output = output;
+        string scene = "update", data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "uhog-player");
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--scene") scene = args[i + 1];
+            else if (args[i] == "--data") data = args[i + 1];
+        }
+        Application.identifier = "com.gamestudio.uhog.hidden.objects.mysticlands";
+        Application.persistentDataPath = data;
+        Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        Screen.SetResolution(1080, 1920, true);
+        PlayerPrefs.Reload();
+        Scenes.Register();
+        Host.RunRuntimeInitializers(typeof(SceneController).Assembly);
+        Host.LoadScene(scene);
+        Step(2);
+    }
+
+    public void Command(string line)
+    {
+        var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#")) return;
+        Debug.output.WriteLine("> " + line.Trim());
+        switch (words[0])
+        {
+            case "click": Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1); break;
+            case "touch": Touch(new Vector2(float.Parse(words[1]), float.Parse(words[2]))); break;
+            case "key": if (words[1] == "escape") { Input.SetKeyDown(KeyCode.Escape); Step(1); } break;
+            case "wait": Step(Mathf.Max(1, Mathf.RoundToInt(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) / FrameTime))); break;
+            case "show": Debug.output.Write(Show()); break;
+            case "quit": Application.Quit(); break;
+            default: Debug.output.WriteLine("unknown command: " + words[0]); break;
+        }
+    }
+
+    public void Quit() => Host.Shutdown();
+
+    static void Step(int frames)
+    {
+        for (int i = 0; i < frames && !Host.quitRequested; i++) Host.Step(FrameTime);
+    }
+
+    static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+    static List<GameObject> Matching(string name) =>
+        Host.SceneObjects().Where(g => g.activeInHierarchy && (g.name == name || PathOf(g.transform).EndsWith("/" + name))).ToList();
+
+    // The N-th active object of that name or path: its button is clicked through the event system; else it gets
+    // the mouse down and up; else it is touched at its screen position.
+    void Click(string name, int n)
+    {
+        var found = Matching(name);
+        if (found.Count < n) { Debug.output.WriteLine("no active object " + name + (n > 1 ? " #" + n : "")); return; }
+        var go = found[n - 1];
+        var button = go.GetComponent<Button>();
+        var screen = ScreenPosition(go);
+        if (button != null)
+        {
+            if (!button.interactable || !button.enabled) { Debug.output.WriteLine(name + " is not interactable"); return; }
+            EventSystem.current?.SetSelectedGameObject(go);
+            button.onClick.Invoke();
+            Step(1);
+        }
+        else if (go.GetComponents<MonoBehaviour>().Any(m => HasMouseHandler(m)))
+        {
+            Input.SetMouse(screen);
+            foreach (var m in go.GetComponents<MonoBehaviour>()) Host.Send(m, "OnMouseDown");
+            Step(1);
+            Input.SetMouse(screen);
+            foreach (var m in go.GetComponents<MonoBehaviour>()) Host.Send(m, "OnMouseUp");
+            Step(1);
+        }
+        else Touch(screen);
+    }
+
+    static bool HasMouseHandler(MonoBehaviour m) =>
+        m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null ||
+        m.GetType().GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null;
+
+    // A world object's screen position through the main camera; a UI object's position is already in screen pixels.
+    static Vector3 ScreenPosition(GameObject go) =>
+        go.transform is RectTransform || Camera.main == null ? go.transform.position : Camera.main.WorldToScreenPoint(go.transform.position);
+
+    void Touch(Vector2 position)
+    {
+        Input.SetTouch(position, TouchPhase.Began);
+        Step(1);
+        Input.SetTouch(position, TouchPhase.Ended);
+        Step(1);
+    }
+
+    // The screen as text: each visible text, each active button and the sprite of each active renderer or image.
+    public static string Show()
+    {
+        var lines = new List<string> { "== scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name };
+        foreach (var go in Host.SceneObjects().Where(g => g.activeInHierarchy))
+        {
+            string path = PathOf(go.transform);
+            foreach (var c in go.GetComponents<Component>())
+            {
+                if (c is TMPro.TMP_Text tmp && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) lines.Add("text   " + path + ": " + tmp.text.Replace("\n", " | "));
+                else if (c is Text text && text.enabled && !string.IsNullOrEmpty(text.text)) lines.Add("text   " + path + ": " + text.text.Replace("\n", " | "));
+                else if (c is Button b && b.enabled) lines.Add("button " + path + (b.interactable ? "" : " (not interactable)"));
+                else if (c is SpriteRenderer sr && sr.enabled && sr.sprite != null) lines.Add("sprite " + path + ": " + sr.sprite.name);
+                else if (c is Image img && img.enabled && img.sprite != null) lines.Add("image  " + path + ": " + img.sprite.name);
+            }
+        }
+        return string.Join("\n", lines) + "\n";
+    }
+}
