@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using Xunit;
+
+// Job 1: content update at start, through the update server's replacement (.ci/run starts it and sets http_proxy).
+public class UpdateTests
+{
+    [Fact]
+    public void FirstStartDownloadsTheUpdateThenLaterStartsGoStraightToTheMap()
+    {
+        Assert.False(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("http_proxy")), "start the update server and set http_proxy (see README)");
+        string data;
+        using (var first = new PlayerSession("update"))
+        {
+            data = first.DataDir;
+            var screen = first.Show();
+            Assert.Contains("Download the game content", screen);
+            Assert.Contains("NextButton/Label: Update", screen);
+            first.Run("click NextButton\nwait 1");
+            Assert.Contains("== scene map", first.Show());
+            Assert.True(File.Exists(Path.Combine(data, "land1", "map.png")));
+            Assert.Equal("Misty Coast", first.CallStatic("Translations", "translate", "land_1", null, true));
+        }
+        using (var again = new PlayerSession("update", data))
+        {
+            Assert.Contains("== scene map", again.Run("wait 0.1\nshow"));
+            Assert.Equal(2, again.GetStatic("Storage", "setCount"));
+        }
+    }
+}
