@@ -20,8 +20,7 @@ The query string is ignored and any <game> name is accepted.
 (paths relative to that folder); likewise _update_N.zip from _update_N/.
 Anything else, including past the last update, is 404.
 
-Usage:  python3 stubs/cdn/server.py [PORT] [--fail-get | --fail-get-times N]
-                                    [--bad-zip] [--quiet] [--root DIR]
+Usage:  python3 stubs/cdn/server.py [PORT] [--fail-get] [--quiet] [--root DIR]
 """
 
 import argparse
@@ -88,11 +87,8 @@ class Handler(BaseHTTPRequestHandler):
 
     def do_GET(self):
         status, body = self._body_for()
-        if status == 200 and self.server.take_failure():
-            self._send(500, b"failing on purpose (--fail-get)\n", False)
-            return
-        if status == 200 and self.server.bad_zip:
-            body = b"this is not a zip file\n" * (len(body) // 23 + 1)
+        if status == 200 and self.server.fail_get:
+            status, body = 500, b"failing on purpose (--fail-get)\n"
         self._send(status, body, False)
 
     def log_message(self, fmt, *args):
@@ -103,21 +99,11 @@ class Handler(BaseHTTPRequestHandler):
 class Server(ThreadingHTTPServer):
     daemon_threads = True
 
-    def __init__(self, addr, root, fail_gets, bad_zip, quiet):
+    def __init__(self, addr, root, fail_get, quiet):
         super().__init__(addr, Handler)
         self.root = root
-        self.fail_gets = fail_gets  # -1: every GET fails, n: the next n GETs fail
-        self.bad_zip = bad_zip
+        self.fail_get = fail_get
         self.quiet = quiet
-        self._lock = threading.Lock()
-
-    def take_failure(self):
-        with self._lock:
-            if self.fail_gets == 0:
-                return False
-            if self.fail_gets > 0:
-                self.fail_gets -= 1
-            return True
 
 
 def main():
@@ -125,17 +111,12 @@ def main():
     p.add_argument("port", nargs="?", type=int, default=8765, help="port on 127.0.0.1 (default 8765; 0 = any free)")
     p.add_argument("--root", default=os.path.dirname(os.path.abspath(__file__)),
                    help="folder holding update_N/ folders (default: this script's folder)")
-    g = p.add_mutually_exclusive_group()
-    g.add_argument("--fail-get", action="store_const", const=-1, dest="fail_gets", default=0,
+    p.add_argument("--fail-get", action="store_true",
                    help="answer 500 to every GET of an existing update (HEAD still 200)")
-    g.add_argument("--fail-get-times", type=int, metavar="N", dest="fail_gets",
-                   help="answer 500 to the first N GETs of an existing update, then serve normally")
-    p.add_argument("--bad-zip", action="store_true",
-                   help="GET of an existing update returns bytes that are not a zip")
     p.add_argument("--quiet", action="store_true", help="no per-request log lines")
     a = p.parse_args()
 
-    srv = Server(("127.0.0.1", a.port), os.path.abspath(a.root), a.fail_gets, a.bad_zip, a.quiet)
+    srv = Server(("127.0.0.1", a.port), os.path.abspath(a.root), a.fail_get, a.quiet)
 
     def stop(signum, frame):
         # shutdown() waits for serve_forever() to return, so run it off this thread

@@ -116,6 +116,7 @@ public static class Storage{
 
 		string[] active_potions = PlayerPrefsX.GetStringArray("activepotions", string.Empty);
 		string active_potion;
+		ActivePotions.Clear();
 		for(int p = 0; p < active_potions.Length; ++p)
 		{
 			active_potion = active_potions[p];
@@ -183,7 +184,10 @@ public static class Storage{
 	private static void updateEnergy()
 	{
 		if(IsEnergyFull)
+		{
+			_lastEnergyUpdate = DateTime.Now; // time spent with full energy refills nothing
 			return;
+		}
 
 		if(_hasUnlimitedEnergy)
 		{
@@ -198,7 +202,7 @@ public static class Storage{
 		{
 			energyToAdd = (int)(ts.TotalSeconds / SECONDS_PER_UPDATE);
 
-			for(int p = 0; p < ActivePotions.Count; ++p)
+			for(int p = ActivePotions.Count - 1; p >= 0; --p)
 			{
 				Potion potion = ActivePotions[p];
 				if(potion.hasExpired()) {
