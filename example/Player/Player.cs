@@ -70,7 +70,7 @@ public class Player
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
     static List<GameObject> Matching(string name) =>
-        Host.SceneObjects().Where(g => g.activeInHierarchy && (g.name == name || PathOf(g.transform).EndsWith("/" + name))).ToList();
+        Host.SceneObjects().Where(g => g.activeInHierarchy && (g.name == name || PathOf(g.transform) == name || PathOf(g.transform).EndsWith("/" + name))).ToList();
 
     // The N-th active object of that name or path: its button is clicked through the event system; else it gets
     // the mouse down and up; else it is touched at its screen position.
@@ -86,6 +86,7 @@ public class Player
             if (!button.interactable || !button.enabled) { Debug.output.WriteLine(name + " is not interactable"); return; }
             EventSystem.current?.SetSelectedGameObject(go);
             button.onClick.Invoke();
+            Input.SetTouch(screen, TouchPhase.Ended); // the tap that clicked it, as the scripts see it in that frame
             Step(1);
         }
         else if (go.GetComponents<MonoBehaviour>().Any(m => HasMouseHandler(m)))
@@ -104,9 +105,11 @@ public class Player
         m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null ||
         m.GetType().GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null;
 
-    // A world object's screen position through the main camera; a UI object's position is already in screen pixels.
+    // A world object's screen position (the middle of what its renderer draws, else its position) through the main
+    // camera; a UI object's position is already in screen pixels.
     static Vector3 ScreenPosition(GameObject go) =>
-        go.transform is RectTransform || Camera.main == null ? go.transform.position : Camera.main.WorldToScreenPoint(go.transform.position);
+        go.transform is RectTransform || Camera.main == null ? go.transform.position
+        : Camera.main.WorldToScreenPoint(go.GetComponent<Renderer>()?.bounds.center ?? go.transform.position);
 
     void Touch(Vector2 position)
     {
@@ -116,15 +119,17 @@ public class Player
         Step(1);
     }
 
-    // The screen as text: each visible text, each active button and the sprite of each active renderer or image.
+    // The screen as text: each visible text, each active button and the sprite of each active renderer or image
+    // (not an object scaled to nothing, nor a graphic faded out).
     public static string Show()
     {
         var lines = new List<string> { "== scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name };
-        foreach (var go in Host.SceneObjects().Where(g => g.activeInHierarchy))
+        foreach (var go in Host.SceneObjects().Where(g => g.activeInHierarchy && g.transform.lossyScale.x != 0 && g.transform.lossyScale.y != 0))
         {
             string path = PathOf(go.transform);
             foreach (var c in go.GetComponents<Component>())
             {
+                if (c is Graphic g && g.color.a == 0) continue;
                 if (c is TMPro.TMP_Text tmp && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) lines.Add("text   " + path + ": " + tmp.text.Replace("\n", " | "));
                 else if (c is Text text && text.enabled && !string.IsNullOrEmpty(text.text)) lines.Add("text   " + path + ": " + text.text.Replace("\n", " | "));
                 else if (c is Button b && b.enabled) lines.Add("button " + path + (b.interactable ? "" : " (not interactable)"));

@@ -222,7 +222,8 @@ namespace UnityEngine
             {
                 if (sprite == null) return base.bounds;
                 var b = sprite.bounds; var s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(b.center), new Vector3(Math.Abs(b.size.x * s.x), Math.Abs(b.size.y * s.y), 0));
+                var c = new Vector3(flipX ? -b.center.x : b.center.x, flipY ? -b.center.y : b.center.y); // a flip mirrors the sprite about its pivot
+                return new Bounds(transform.TransformPoint(c), new Vector3(Math.Abs(b.size.x * s.x), Math.Abs(b.size.y * s.y), 0));
             }
         }
     }
@@ -345,10 +346,12 @@ namespace UnityEngine
 
     public partial class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public T Call<T>(string method, params object[] args) => default;
-        public void Call(string method, params object[] args) { }
-        public T GetStatic<T>(string field) => default;
+        // No device: a Java object is a name; a call on it is logged; a static object field gives such an object.
+        readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public T Call<T>(string method, params object[] args) { Call(method, args); return default; }
+        public void Call(string method, params object[] args) => Debug.Log("Android: " + className + "." + method);
+        public T GetStatic<T>(string field) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + field) : default;
         public void Dispose() { }
     }
     public partial class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }

@@ -29,9 +29,10 @@ namespace UnityEngine.Events
             foreach (var (target, method) in persistent.ToList())
             {
                 if (!target) continue;
+                // A parameter past the event's arguments takes its default, the argument the scene would have set.
                 var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .First(x => x.Name == method && x.GetParameters().Length <= args.Length);
-                try { m.Invoke(target, args.Take(m.GetParameters().Length).ToArray()); }
+                    .First(x => x.Name == method && x.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+                try { m.Invoke(target, m.GetParameters().Select((p, i) => i < args.Length ? args[i] : p.DefaultValue).ToArray()); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
         }

@@ -46,6 +46,25 @@ static partial class Scenes
         Button("close", tutorial.transform, tutorial, "onClose");
         var settings = global.GetComponentInChildren<SettingsScreen>(true);
         Button("close", settings.transform, settings, "onClose");
+        foreach (var handler in new[] { "onMusicVolumeUp", "onMusicVolumeDown", "onSfxVolumeUp", "onSfxVolumeDown", "onNotificationsToggle" })
+            Button(handler.Substring(2), settings.transform, settings, handler);
+        settings.notificationsOn = Obj("notificationsOn", settings.transform, typeof(UnityEngine.UI.Image));
+        settings.notificationsOn.GetComponent<UnityEngine.UI.Image>().sprite = Blank("notifications_on");
+        var mute = Button("MuteButton", settings.transform, null, null).AddComponent<MuteButton>();
+        mute.target = mute.GetComponent<UnityEngine.UI.Image>();
+        mute.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(mute, "onClick");
+        var reset = Button("ResetButton", settings.transform, null, null).AddComponent<ResetButton>();
+        reset.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(reset, "onClick");
+        // The item detail: its price line ("coins" in a line of its own) and buttons with their labels; close, find
+        // and buy put it away (its code adds their actions when it shows, the ad's result puts it away itself).
+        var detail = global.GetComponentInChildren<ItemDetail>(true);
+        detail.coins = Add<TextMeshProUGUI>("coins", Obj("price", detail.transform).transform);
+        foreach (var name in new[] { "close", "find", "buy", "ad" })
+        {
+            var button = Button(name, detail.transform, name == "ad" ? null : detail.GetComponent<PopupEffect>(), "disable");
+            Add<TextMeshProUGUI>("Label", button.transform).raycastTarget = false;
+            Set(detail, name, button.GetComponent<UnityEngine.UI.Button>());
+        }
         return canvas.transform;
     }
 

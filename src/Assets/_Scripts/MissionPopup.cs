@@ -161,7 +161,7 @@ public class MissionPopup : MonoBehaviour
         if (step.item_id != string.Empty)
         {
             _itemForDetails = step.item_id;
-            _hasItem = Storage.HasInventoryItem(step.item_id);
+            _hasItem = Storage.HasInventoryItem(step.item_id, true);
             if (MissionQueueController.TestMode)
             {
                 _hasItem = true;
@@ -242,7 +242,7 @@ public class MissionPopup : MonoBehaviour
         }
         else if (_hasItem)
         {
-            Storage.RemoveInventoryItem(_item);
+            Storage.RemoveInventoryItem(_item, true);
             _item = string.Empty;
             _mission.CurrentStep++;
             updateScreen();

@@ -88,7 +88,7 @@ public class MissionQueueItem : MonoBehaviour
 
         if (!Mission.IsDailyQuest)
         {
-            if (needed.Length < 1 || Storage.HasInventoryItem(needed[0]))
+            if (needed.Length < 1 || Storage.HasInventoryItem(needed[0], true))
             {
                 Highlight(true);
             }

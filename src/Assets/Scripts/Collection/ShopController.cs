@@ -39,13 +39,13 @@ public class ShopController : MonoBehaviour {
 	}
 
 	void onIAPInitReady() {
-		Product purchase = IAP.GetProduct("");
+		Product purchase = IAP.GetProduct(IAP.makeGameSpecificProductID("unlimited_energy"));
 		if(purchase != null && purchase.hasReceipt){
 			Storage.HasUnlimitedEnergy = true;
 		}
 		TopBar.Inst.setUnlimitedMode();
 
-		Product purchase2 = IAP.GetProduct("");
+		Product purchase2 = IAP.GetProduct(IAP.makeGameSpecificProductID("no_ads"));
 		if(purchase2 != null && purchase2.hasReceipt){
 			Storage.HasNoAds = true;
 		}

@@ -9,6 +9,7 @@ public class ResetButton : MonoBehaviour
 	public void onClick()
 	{
         Storage.ClearAll();
+        GameController.firstRun = true;
         GameController.Init();
         SceneManager.LoadScene("map");
     }	

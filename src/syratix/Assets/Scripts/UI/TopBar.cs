@@ -197,7 +197,7 @@ public class TopBar : MonoBehaviour {
 			a_imageObject.transform.DOMove(energy_value.transform.position, 0.7f)
 				.SetEase(Ease.InExpo);
 			a_imageObject.transform.DOScale(0.2f, 0.7f).SetEase(Ease.InCirc).OnComplete(delegate {
-				setUnlimitedMode();
+				matchDisplayedEnergy();
 			});
 			GameObject.Destroy(a_imageObject, 0.75f);
 			SoundController.playSound("energy_charge", 1);
