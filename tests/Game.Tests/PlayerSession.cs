@@ -47,6 +47,15 @@ public sealed class PlayerSession : IDisposable
 
     public string Show() => Run("show");
 
+    // Sets saved values (ints, floats or strings) in a data folder's PlayerPrefs file, as a later start reads them.
+    public static void SetPrefs(string dataDir, params (string key, object value)[] values)
+    {
+        var file = Path.Combine(dataDir, "PlayerPrefs.json");
+        var prefs = File.Exists(file) ? (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file)) : new System.Text.Json.Nodes.JsonObject();
+        foreach (var (key, value) in values) prefs[key] = System.Text.Json.Nodes.JsonValue.Create(value);
+        File.WriteAllText(file, prefs.ToJsonString());
+    }
+
     // A static field or property of a type inside the session: the test's own hook into a stand-in.
     public void SetStatic(string typeName, string member, object value)
     {

@@ -91,7 +91,7 @@ public class LevelStartScreen : MonoBehaviour
             }
             else
             {
-                takeMeHereButton.transform.GetComponentInChildren<TextMeshProUGUI>(true).text = Translations.translate("level_start_screen_play_ask_fiona");
+                takeMeHereButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = Translations.translate("level_start_screen_play_ask_fiona");
                 takeMeHereButton.gameObject.SetActive(true);
             }
 

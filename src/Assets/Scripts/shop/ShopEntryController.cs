@@ -50,8 +50,8 @@ public class ShopEntryController : MonoBehaviour
         _useButtonCallback =a_useButtonCallback;
         _buyButtonCallback = a_buyButtonCallback;
         
-        _buyButtonText = buyButton.GetComponentInChildren<TextMeshProUGUI>(true);
-        _useButtonText = useButton.GetComponentInChildren<TextMeshProUGUI>(true);
+        _buyButtonText = buyButton.GetComponentInChildren<TextMeshProUGUI>();
+        _useButtonText = useButton.GetComponentInChildren<TextMeshProUGUI>();
         
         /**
          * LOGIC FOR TURNING BUTTONS ON AND OFF

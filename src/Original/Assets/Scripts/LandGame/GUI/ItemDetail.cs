@@ -67,7 +67,7 @@ public class ItemDetail : MonoBehaviour
 			{
 				coins.color = Color.white;
 				buy.gameObject.SetActive(true);
-				buy.GetComponentInChildren<TextMeshProUGUI>(true).text = Translations.translate("item_detail_screen_buy");
+				buy.GetComponentInChildren<TextMeshProUGUI>().text = Translations.translate("item_detail_screen_buy");
 			}
 			else
 			{
@@ -88,7 +88,7 @@ public class ItemDetail : MonoBehaviour
 				else
 				{
 					buy.gameObject.SetActive(true);
-					buy.GetComponentInChildren<TextMeshProUGUI>(true).text = Translations.translate("item_detail_screen_get_coins");
+					buy.GetComponentInChildren<TextMeshProUGUI>().text = Translations.translate("item_detail_screen_get_coins");
 				}
 			}
 		}
