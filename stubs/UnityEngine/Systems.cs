@@ -135,7 +135,8 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(message?.ToString(), "", LogType.Warning);
         public static void LogError(object message) => Write(message?.ToString(), "", LogType.Error);
-        public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message, e.StackTrace ?? "", LogType.Exception);
+        // The stack trace with its frames as Unity writes them: "Class.Method (args) ..."
+        public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message, System.Text.RegularExpressions.Regex.Replace(e.StackTrace ?? "", @"^\s*at ([^(\s]+)\(", "$1 (", System.Text.RegularExpressions.RegexOptions.Multiline), LogType.Exception);
         public static void ClearDeveloperConsole() { }
         static void Write(string message, string stack, LogType type)
         {
