@@ -8,41 +8,6 @@ using Xunit;
 // Jobs 12 to 21 of DESIGN.md, played from the map as a player plays them.
 public class MoreMapJobsTests
 {
-    static class Play
-    {
-        // A first session on fresh data that gets through the welcome mission; a later session's daily reward.
-        public const string W = "wait 2\nclick TapToContinue\nwait 1.5\nclick TapToContinue\nwait 1.5\nclick MissionPopup/bottom/next\nwait 2\nclick CloseButton\nwait 2\nclick TutorialPopup/close";
-        public const string D = "wait 1.5\nclick CollectButton\nwait 1";
-        public const string SecretCode = "touch 100 1000\ntouch 100 1000\ntouch 1000 1000\ntouch 1000 1000\ntouch 100 1000\ntouch 100 1000\ntouch 1000 1000\ntouch 1000 1000\ntouch 100 1000\ntouch 100 1000\nwait 1";
-
-        // The data folder of a player past the welcome mission, with these saved values set for the next start.
-        public static string Welcomed(params (string, object)[] prefs)
-        {
-            string data;
-            using (var first = new PlayerSession()) { data = first.DataDir; first.Run(W); }
-            PlayerSession.SetPrefs(data, prefs);
-            return data;
-        }
-
-        public static string MinutesAgo(int minutes) => DateTime.Now.AddMinutes(-minutes).ToBinary().ToString();
-
-        // Update 1's content in the data folder, as the update job leaves it.
-        public static void AddUpdate1(string data)
-        {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "README.md"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-            var update = Path.Combine(root, "stubs", "cdn", "update_1");
-            foreach (var file in Directory.GetFiles(update, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(data, Path.GetRelativePath(update, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to, true);
-            }
-        }
-
-        public static T Get<T>(PlayerSession p, string member) => (T)p.GetStatic("Storage", member);
-    }
-
     [Fact]
     public void AMissionTakesItsItemAndGivesItsReward()
     {
