@@ -171,8 +171,6 @@ namespace UnityEngine
             invocations.Add(new Invocation { owner = owner, method = method, time = Time.time + time, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invocations.Any(i => i.owner == owner && (method == null || i.method == method));
         internal static Coroutine AddCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             var c = new Coroutine(owner, routine);
@@ -180,8 +178,6 @@ namespace UnityEngine
             if (!c.done) coroutines.Add(c);
             return c;
         }
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which) =>
-            coroutines.RemoveAll(c => c.owner == owner && which(c));
         internal static void CoroutineDone(Coroutine c) => coroutines.Remove(c);
 
         // Object.Instantiate: clones the tree with its components; serialized fields are copied and references
@@ -266,35 +262,17 @@ namespace UnityEngine
         public void InvokeRepeating(string method, float time, float repeatRate) => Host.AddInvoke(this, method, time, repeatRate);
         public void CancelInvoke() => Host.CancelInvoke(this, null);
         public void CancelInvoke(string method) => Host.CancelInvoke(this, method);
-        public bool IsInvoking(string method) => Host.IsInvoking(this, method);
-        public bool IsInvoking() => Host.IsInvoking(this, null);
         public Coroutine StartCoroutine(IEnumerator routine) => Host.AddCoroutine(this, routine);
-        public void StopCoroutine(Coroutine c) => Host.StopCoroutines(this, x => x == c);
-        public void StopAllCoroutines() => Host.StopCoroutines(this, x => true);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float s) { until = Time.realtimeSinceStartup + s; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> p) { predicate = p; }
-        public override bool keepWaiting => !predicate();
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -17,11 +17,10 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static int frameCount { get; private set; }
         internal static void Advance(float dt)
         {
             unscaledDeltaTime = dt; deltaTime = dt * timeScale;
-            unscaledTime += dt; time += deltaTime; frameCount++;
+            unscaledTime += dt; time += deltaTime;
         }
     }
 
@@ -39,40 +38,31 @@ namespace UnityEngine
     {
         static Touch[] frameTouches = new Touch[0];
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static bool mouseDown, mouseUp, mouseHeld;
+        static bool mouseDown;
         public static Vector3 mousePosition { get; private set; }
-        public static bool multiTouchEnabled = true;
         public static int touchCount => frameTouches.Length;
-        public static Touch[] touches => frameTouches.ToArray();
         public static Touch GetTouch(int i) => frameTouches[i];
         public static bool GetMouseButtonDown(int b) => b == 0 && mouseDown;
-        public static bool GetMouseButtonUp(int b) => b == 0 && mouseUp;
-        public static bool GetMouseButton(int b) => b == 0 && mouseHeld;
         public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
-        public static float GetAxis(string axis) => 0f;
 
         // Set by the host for the coming frame; cleared after it.
         public static void SetTouch(Vector2 position, TouchPhase phase)
         {
             frameTouches = new[] { new Touch { position = position, phase = phase, tapCount = 1 } };
             mousePosition = position;
-            mouseDown = phase == TouchPhase.Began; mouseUp = phase == TouchPhase.Ended; mouseHeld = phase != TouchPhase.Ended;
+            mouseDown = phase == TouchPhase.Began;
         }
         public static void SetMouse(Vector3 position) => mousePosition = position;
         public static void SetKeyDown(KeyCode k) => keysDown.Add(k);
-        internal static void EndFrame() { frameTouches = new Touch[0]; keysDown.Clear(); mouseDown = mouseUp = mouseHeld = false; }
+        internal static void EndFrame() { frameTouches = new Touch[0]; keysDown.Clear(); mouseDown = false; }
     }
 
     public static partial class Screen
     {
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
-        public static float dpi => 320f;
-        public static int sleepTimeout;
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static partial class PlayerPrefs
     {
@@ -114,13 +104,9 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static string identifier = "com.company.product";
-        public static string version = "1.0";
         public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "unity-persistent");
         public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static int targetFrameRate = -1;
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
         public static void Quit() { Host.quitRequested = true; }
         internal static void Log(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
@@ -132,7 +118,6 @@ namespace UnityEngine
         public static TextWriter output = Console.Out;
         public static void Log(object message) => Write(message?.ToString() ?? "Null", "", LogType.Log);
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(message?.ToString(), "", LogType.Warning);
         public static void LogError(object message) => Write(message?.ToString(), "", LogType.Error);
         // The stack trace with its frames as Unity writes them: "Class.Method (args) ..."
@@ -182,7 +167,6 @@ namespace UnityEngine
             return false;
         }
         static int BigEndian(byte[] d, int i) => d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3];
-        public void Apply() { }
     }
     public enum TextureFormat { RGBA32, RGB24, ARGB32 }
 
@@ -241,7 +225,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
         public static Camera main => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Camera>())
             .Where(c => c != null && c.enabled).OrderBy(c => c.CompareTag("MainCamera") ? 0 : 1).FirstOrDefault();
         public float aspect => (float)Screen.width / Screen.height;
@@ -256,7 +239,6 @@ namespace UnityEngine
             return new Vector3((p.x - c.x) / (2 * orthographicSize * aspect) + 0.5f, (p.y - c.y) / (2 * orthographicSize) + 0.5f, p.z - c.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 p) { var v = WorldToViewportPoint(p); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-        public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(p), Vector3.forward);
     }
 
     public partial class Collider : Component
@@ -267,7 +249,6 @@ namespace UnityEngine
     public partial class BoxCollider : Collider { }
     public partial class Collider2D : Behaviour { }
     public partial class CircleCollider2D : Collider2D { }
-    public partial class BoxCollider2D : Collider2D { }
     public partial class Collision2D { public GameObject gameObject; public Collider2D collider; }
     public struct RaycastHit
     {
@@ -332,8 +313,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-        public void PlayOneShot(AudioClip c) { }
     }
 
     public partial class TextAsset : Object { public string text; public byte[] bytes; }

@@ -9,7 +9,6 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase
     {
@@ -17,7 +16,6 @@ namespace UnityEngine.Events
         // those added at run time with AddListener are not copied, as in the engine.
         protected List<(Object target, string method)> persistent = new List<(Object, string)>();
         public void AddPersistentListener(Object target, string method) => persistent.Add((target, method));
-        public int GetPersistentEventCount() => persistent.Count;
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType());
@@ -52,19 +50,6 @@ namespace UnityEngine.Events
         }
     }
 
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg)
-        {
-            InvokePersistent(new object[] { arg });
-            foreach (var call in calls.ToList())
-                try { call(arg); } catch (Exception e) { Debug.LogException(e); }
-        }
-    }
 }
 
 namespace UnityEngine.EventSystems
@@ -78,8 +63,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem system) : base(system) { }
     }
     public struct RaycastResult { public GameObject gameObject; }
-    public interface IEventSystemHandler { }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
     public partial class EventSystem : UIBehaviour
     {
@@ -118,8 +101,6 @@ namespace UnityEngine
     public partial class Canvas : Behaviour
     {
         public int sortingOrder;
-        public bool overrideSorting;
-        public Camera worldCamera;
         public static void ForceUpdateCanvases() { }
     }
     public partial class CanvasRenderer : Component
@@ -139,7 +120,6 @@ namespace UnityEngine.UI
 {
     using UnityEngine.Events;
 
-    public partial class CanvasScaler : UIBehaviour { }
 
     public abstract partial class Graphic : UIBehaviour
     {
@@ -159,7 +139,6 @@ namespace UnityEngine.UI
         public Type type;
         public float fillAmount = 1f;
         public bool preserveAspect;
-        public void SetNativeSize() { if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size; }
     }
     public partial class RawImage : MaskableGraphic { public Texture texture; }
     public partial class Text : MaskableGraphic { public string text = ""; public int fontSize = 14; }
@@ -167,38 +146,20 @@ namespace UnityEngine.UI
     public partial class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
     }
     public partial class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
-    public partial class Toggle : Selectable
-    {
-        public class ToggleEvent : UnityEvent<bool> { }
-        bool on;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        public bool isOn { get => on; set { if (on == value) return; on = value; onValueChanged.Invoke(value); } }
-    }
-    public partial class Slider : Selectable
-    {
-        public class SliderEvent : UnityEvent<float> { }
-        float current;
-        public float minValue, maxValue = 1f;
-        public SliderEvent onValueChanged = new SliderEvent();
-        public float value { get => current; set { value = Mathf.Clamp(value, minValue, maxValue); if (current == value) return; current = value; onValueChanged.Invoke(value); } }
-    }
     public partial class ScrollRect : UIBehaviour
     {
         public RectTransform content;
         public Vector2 normalizedPosition;
         public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
-        public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
     }
     public partial class LayoutGroup : UIBehaviour { public float spacing; }
     public partial class VerticalLayoutGroup : LayoutGroup { }
-    public partial class HorizontalLayoutGroup : LayoutGroup { }
     public partial class Shadow : UIBehaviour { public Color effectColor = Color.black; public Vector2 effectDistance = new Vector2(1, -1); }
     public partial class Outline : Shadow { }
 }
@@ -206,13 +167,11 @@ namespace UnityEngine.UI
 namespace UnityEngine.SceneManagement
 {
     public struct Scene { public string name; }
-    public enum LoadSceneMode { Single, Additive }
 
     public static partial class SceneManager
     {
         // The scene is built again by the builder that the host registered for its name, at the end of the frame.
         public static void LoadScene(string name) => Host.LoadScene(name);
-        public static void LoadScene(string name, LoadSceneMode mode) => Host.LoadScene(name);
         public static Scene GetActiveScene() => new Scene { name = Host.activeScene };
     }
 }
