@@ -131,13 +131,6 @@ namespace UnityEngine.Purchasing
         // Gives the product a receipt, as if it had been bought before.
         public static void GiveReceipt(string productId) => receipts.Add(productId);
 
-        // Back to a store where every purchase is declined and nothing has a receipt.
-        public static void Reset()
-        {
-            ApprovePurchases = false;
-            receipts.Clear();
-        }
-
         internal static bool HasReceipt(string productId) => receipts.Contains(productId);
     }
 
