@@ -32,6 +32,16 @@ public class LevelTests
     }
 
     [Fact]
+    public void APortalPlayedOftenAsksForShadows()
+    {
+        var data = System.IO.Directory.CreateTempSubdirectory("player").FullName;
+        PlayerSession.SetPrefs(data, ("scenePlays", "4" + string.Concat(Enumerable.Repeat(",0", 19))));
+        using var player = new PlayerSession("game", data);
+        Assert.NotEmpty(ToFind(player.Run("wait 2\nclick close\nshow")));
+        Assert.Contains("searchmode=shadows", player.Run("click PauseButton\nclick QuitButton\nwait 1"));
+    }
+
+    [Fact]
     public void WrongTapsLockThePictureForAWhile()
     {
         using var player = new PlayerSession("game");
