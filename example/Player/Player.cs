@@ -34,6 +34,7 @@ public class Player
         }
         Application.identifier = "com.gamestudio.uhog.hidden.objects.mysticlands";
         Application.persistentDataPath = data;
+        Directory.CreateDirectory(data); // the engine's data folder always exists
         Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         Screen.SetResolution(1080, 1920, true);
         PlayerPrefs.Reload();

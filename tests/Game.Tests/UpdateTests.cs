@@ -10,7 +10,7 @@ public class UpdateTests
     {
         Assert.False(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("http_proxy")), "start the update server and set http_proxy (see README)");
         string data;
-        using (var first = new PlayerSession("update"))
+        using (var first = new PlayerSession("update", Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid()))) // a new install
         {
             data = first.DataDir;
             var screen = first.Show();
