@@ -20,27 +20,11 @@ namespace DG.Tweening
                 p => target.position = Lerp(from, endValue, p));
         }
 
-        public static Tweener DOMoveX(this Transform target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.position.x, p =>
-            {
-                Vector3 v = target.position;
-                v.x = TweenManager.Lerp(from, endValue, p);
-                target.position = v;
-            });
-        }
+        public static Tweener DOMoveX(this Transform target, float endValue, float duration) =>
+            Value(target, duration, () => target.position.x, endValue, x => target.position = new Vector3(x, target.position.y, target.position.z));
 
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.position.y, p =>
-            {
-                Vector3 v = target.position;
-                v.y = TweenManager.Lerp(from, endValue, p);
-                target.position = v;
-            });
-        }
+        public static Tweener DOMoveY(this Transform target, float endValue, float duration) =>
+            Value(target, duration, () => target.position.y, endValue, x => target.position = new Vector3(target.position.x, x, target.position.z));
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
@@ -49,16 +33,8 @@ namespace DG.Tweening
                 p => target.localPosition = Lerp(from, endValue, p));
         }
 
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.localPosition.y, p =>
-            {
-                Vector3 v = target.localPosition;
-                v.y = TweenManager.Lerp(from, endValue, p);
-                target.localPosition = v;
-            });
-        }
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration) =>
+            Value(target, duration, () => target.localPosition.y, endValue, x => target.localPosition = new Vector3(target.localPosition.x, x, target.localPosition.z));
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
@@ -72,16 +48,8 @@ namespace DG.Tweening
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
-        public static Tweener DOScaleY(this Transform target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.localScale.y, p =>
-            {
-                Vector3 v = target.localScale;
-                v.y = TweenManager.Lerp(from, endValue, p);
-                target.localScale = v;
-            });
-        }
+        public static Tweener DOScaleY(this Transform target, float endValue, float duration) =>
+            Value(target, duration, () => target.localScale.y, endValue, x => target.localScale = new Vector3(target.localScale.x, x, target.localScale.z));
 
         // Rotates each axis the short way round to the given euler angles.
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
@@ -128,47 +96,19 @@ namespace DG.Tweening
                 target.anchoredPosition = new Vector2(TweenManager.Lerp(from.x, endValue.x, p), TweenManager.Lerp(from.y, endValue.y, p)));
         }
 
-        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.anchoredPosition.x, p =>
-            {
-                Vector2 v = target.anchoredPosition;
-                v.x = TweenManager.Lerp(from, endValue, p);
-                target.anchoredPosition = v;
-            });
-        }
+        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration) =>
+            Value(target, duration, () => target.anchoredPosition.x, endValue, x => target.anchoredPosition = new Vector2(x, target.anchoredPosition.y));
 
-        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.anchoredPosition.y, p =>
-            {
-                Vector2 v = target.anchoredPosition;
-                v.y = TweenManager.Lerp(from, endValue, p);
-                target.anchoredPosition = v;
-            });
-        }
+        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration) =>
+            Value(target, duration, () => target.anchoredPosition.y, endValue, x => target.anchoredPosition = new Vector2(target.anchoredPosition.x, x));
 
         // Colours, alpha and light
 
-        public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.alpha,
-                p => target.alpha = TweenManager.Lerp(from, endValue, p));
-        }
+        public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
+            Value(target, duration, () => target.alpha, endValue, x => target.alpha = x);
 
-        public static Tweener DOFade(this Graphic target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.color.a, p =>
-            {
-                Color c = target.color;
-                c.a = TweenManager.Lerp(from, endValue, p);
-                target.color = c;
-            });
-        }
+        public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
+            Value(target, duration, () => target.color.a, endValue, x => target.color = new Color(target.color.r, target.color.g, target.color.b, x));
 
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
         {
@@ -178,12 +118,8 @@ namespace DG.Tweening
                 TweenManager.Lerp(from.b, endValue.b, p), TweenManager.Lerp(from.a, endValue.a, p)));
         }
 
-        public static Tweener DOIntensity(this Light target, float endValue, float duration)
-        {
-            float from = 0f;
-            return TweenManager.Make(target, duration, () => from = target.intensity,
-                p => target.intensity = TweenManager.Lerp(from, endValue, p));
-        }
+        public static Tweener DOIntensity(this Light target, float endValue, float duration) =>
+            Value(target, duration, () => target.intensity, endValue, x => target.intensity = x);
 
         // Kill
 
@@ -215,6 +151,13 @@ namespace DG.Tweening
                 if (snapping) v = new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z));
                 transform.localPosition = v;
             });
+        }
+
+        // A tween of one value from where it is when the delay has passed to endValue.
+        static Tweener Value(object target, float duration, Func<float> get, float endValue, Action<float> set)
+        {
+            float from = 0f;
+            return TweenManager.Make(target, duration, () => from = get(), p => set(TweenManager.Lerp(from, endValue, p)));
         }
 
         static float RandomIn(float range) => (float)(random.NextDouble() * 2.0 - 1.0) * range;
