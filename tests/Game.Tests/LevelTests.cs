@@ -6,7 +6,7 @@ using Xunit;
 public class LevelTests
 {
     // The ids that the search panel lists.
-    static string[] ToFind(string screen) =>
+    internal static string[] ToFind(string screen) =>
         Regex.Matches(screen, @"ItemsPanel/ImagePanel/(\w+):").Select(m => m.Groups[1].Value).ToArray();
 
     [Fact]
@@ -27,8 +27,9 @@ public class LevelTests
         log += player.Run("wait 5\nshow");
         Assert.Contains("Track: win_portal portal=0-0", log);
         Assert.Matches(@"LevelEndScreen/coinsWonLine/coins: [1-9]", log);
-        Assert.Contains("== scene map", player.Run("click next\nwait 1\nshow"));
+        Assert.Contains("== scene map", player.Run("key escape\nwait 1\nclick next\nwait 1\nshow")); // next, even while the back key pauses
         Assert.Equal(1, player.CallStatic("Storage", "getScenePlays", 0, -1));
+        Assert.Contains("TopBar/coin_value: 10", player.Run("wait 2\nshow"));
     }
 
     [Fact]
@@ -74,6 +75,7 @@ public class LevelTests
         Assert.Contains("ring_fire/label: 3", screen);
         screen = player.Run("click ring_water\nshow");
         Assert.Contains("ItemDetail/title: Ring of Water", screen);
+        Assert.DoesNotContain("ItemDetail/find", screen);
         Assert.DoesNotContain("type=water", screen);
         Assert.DoesNotContain("ItemDetail/title", player.Run("click ItemDetail/close\nwait 1\nshow"));
     }

@@ -21,6 +21,7 @@ public class MapJobsTests
             screen = first.Run("wait 2\nshow");
             Assert.Contains("LandName/label: Eldalia Village", screen);
             Assert.Contains("missionTitle: Welcome to Eldalia", screen);
+            Assert.DoesNotContain("Missing translation: land_0_effect", first.GetStatic("UnityEngine.Debug", "output").ToString());
             Assert.All(Enumerable.Range(0, 20), p => Assert.False((bool)first.CallStatic("Storage", "IsPortalEmpty", p, -1)));
             first.Run(Play.W);
             data = first.DataDir;
@@ -133,23 +134,24 @@ public class MapJobsTests
     [Fact]
     public void Job10_TheShopSellsForCoinsRealMoneyOrAnAdAndItsItemsAreUsed()
     {
-        using var player = new PlayerSession("map", Play.Welcomed(("coins", 1000), ("energy", 40)));
+        using var player = new PlayerSession("map", Play.Welcomed(("coins", 220), ("energy", 40)));
         var screen = player.Run(Play.D + "\nclick ShopButton\nwait 1\nclick TutorialPopup/close\nshow");
         Assert.Contains("Shop/Store/Description: Energy spells and potions", screen);
         screen = player.Run("click buyButton 1\nwait 1\nclick useButton 1\nwait 2\nshow");
         Assert.Contains("Track: buy_item from=shop, land=0, type=energy, item=energy_50", screen);
-        Assert.Contains("TopBar/coin_value: 950", screen);
+        Assert.Contains("TopBar/coin_value: 170", screen);
+        Assert.Equal(3, Play.Count(screen, "buyButton/Label: Get coins")); // what 170 coins no longer buy
         Assert.Contains("TopBar/energy_value: 90", screen);
         screen = player.Run("click CoinsTab\nwait 1\nclick buyButton 2\nwait 1\nshow");
         Assert.Contains("Shop/Store/Description: Coins", screen);
         Assert.Contains("Track: purchase_failed reward=coins_500", screen);
-        Assert.Contains("TopBar/coin_value: 950", screen);
+        Assert.Contains("TopBar/coin_value: 170", screen);
         player.SetStatic("UnityEngine.Purchasing.StandInStore", "ApprovePurchases", true);
         player.SetStatic("FGLEnhance", "StandInRewardedAdReady", true);
         screen = player.Run("click EnergyTab\nwait 1\nclick CoinsTab\nwait 1\nclick buyButton 2\nwait 1\nclick buyButton 4\nwait 2\nshow");
         Assert.Contains("Track: purchase_success reward=coins_500", screen);
         Assert.Contains("Track: watched_rewarded_ad from=shop, item=coins_ad", screen);
-        Assert.Contains("TopBar/coin_value: 1500", screen);
+        Assert.Contains("TopBar/coin_value: 720", screen);
     }
 
     [Fact]
@@ -164,13 +166,15 @@ public class MapJobsTests
             Assert.Matches(@"Potions/Potion1/Time: 00:59:5\d", screen);
             Assert.Contains("sprite map/MapGold(Clone)/gold: gold", screen);
             Assert.Contains("TopBar/coin_value: 810", player.Run("click MapGold(Clone)\nwait 1\nshow"));
+            Assert.DoesNotContain("ItemDetail/find", player.Run("click Potion1\nwait 1\nshow"));
         }
-        PlayerSession.SetPrefs(data, ("activepotions", "potion_luck|" + DateTime.Now.AddMinutes(10).ToBinary() + "\npotion_energy|" + DateTime.Now.AddMinutes(-1).ToBinary()));
+        PlayerSession.SetPrefs(data, ("activepotions", "potion_luck|" + DateTime.Now.AddMinutes(10).ToBinary() + "\npotion_coins|" + DateTime.Now.AddMinutes(-1).ToBinary()));
         using var later = new PlayerSession("map", data);
         var again = later.Show();
         Assert.Contains("Potions/Potion1/Image: potion_luck", again);
         Assert.Matches(@"Potions/Potion1/Time: 00:09:5\d", again);
-        Assert.DoesNotContain("potion_energy", again);
+        Assert.DoesNotContain("potion_coins", again);
+        Assert.DoesNotContain("MapGold", again);
     }
 
     [Fact]

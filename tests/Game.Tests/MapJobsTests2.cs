@@ -24,14 +24,20 @@ public class MoreMapJobsTests
     }
 
     [Fact]
-    public void TheDailyQuestsTreasureChestGivesEachOfItsRewards()
+    public void TheDailyQuestsLevelLeadsToTheTreasureChestWhichGivesEachOfItsRewards()
     {
-        using var p = new PlayerSession("map", Play.Welcomed(("unlockedScenes", "10"), ("dailyquestprogress", 3)));
-        var screen = p.Run(Play.D + "\nwait 2\nclick MissionQueueItem(Clone) 2\nwait 1.5\nclick MissionPopup/bottom/next\nwait 2\nshow");
+        using var p = new PlayerSession("map", Play.Welcomed(("unlockedScenes", "10"), ("dailyquestprogress", 2)));
+        var screen = p.Run(Play.D + "\nwait 2\nclick MissionQueueItem(Clone) 2\nwait 1.5\nclick MissionPopup/bottom/next\nwait 2\nclick close\nshow");
+        for (int found = 0; LevelTests.ToFind(screen).Length > 0; found++)
+        {
+            Assert.True(found < 8, "the quest level does not end");
+            screen = p.Run("click Scene/" + LevelTests.ToFind(screen)[0] + "\nwait 1\nclick TutorialPopup/close\nshow");
+        }
+        screen = p.Run("wait 5\nclick next\nwait 3\nclick MissionPopup/bottom/next\nwait 2\nshow");
         Assert.Contains("TreasureChest/Description: Tap to open the chest", screen);
         var rewards = Regex.Matches(screen, @"TreasureChest/Reward\d: (\w+)").Select(m => m.Groups[1].Value).ToArray();
         Assert.Equal(3, rewards.Length);
-        int coins = 150;
+        int coins = Play.Get<int>(p, "Coins");
         screen = p.Run("touch 540 960\nwait 3\ntouch 540 960\nwait 2\nshow");
         foreach (var reward in rewards)
         {
@@ -41,7 +47,9 @@ public class MoreMapJobsTests
         }
         Assert.DoesNotContain("RewardScreen", screen);
         Assert.DoesNotContain("image: daily_quest", screen);
+        Assert.DoesNotContain("Exception", p.GetStatic("UnityEngine.Debug", "output").ToString());
         Assert.Equal(coins, Play.Get<int>(p, "Coins"));
+        Assert.Contains("LevelStartScreen/header: Portal 1", p.Run("click map/portal(Clone) 1\nwait 1\nshow")); // the map answers again
     }
 
     [Fact]
@@ -118,9 +126,11 @@ public class MoreMapJobsTests
         var screen = p.Run(Play.D + "\n" + Play.SecretCode + "\nshow");
         Assert.Contains("Track: dev_menu_open", screen);
         Assert.Contains("DeveloperConsole(Clone)/MissingFiles: Missing Data Files: 1", screen);
-        Assert.Contains("DeveloperConsole(Clone)/Notification: Cheats used", p.Run("click UnlockAllPortals\nshow"));
-        screen = p.Run("click DeveloperConsole(Clone)/Close\nwait 2\nshow");
-        Assert.Equal(20, Regex.Matches(screen, @"sprite map/portal\(Clone\): portal_open_glow").Count);
+        Assert.Contains("DeveloperConsole(Clone)/Notification: Cheats used", p.Run("click RemoveAds\nclick PlayThisLand\nshow"));
+        screen = p.Run("click DeveloperConsole(Clone)/Close\nwait 2\nclick TutorialPopup/close\nwait 2\nshow");
+        Assert.Equal(20, Regex.Matches(screen, @"sprite map/portal\(Clone\): portal_open").Count);
+        Assert.DoesNotContain("Exception", p.GetStatic("UnityEngine.Debug", "output").ToString());
+        Assert.DoesNotContain("No Ads", p.Run("click ShopButton\nwait 1\nclick CoinsTab\nwait 1\nshow"));
     }
 
     [Fact]

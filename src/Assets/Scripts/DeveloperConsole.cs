@@ -45,6 +45,7 @@ public class DeveloperConsole : MonoBehaviour
 
     public void onRemoveAds()
     {
+        Storage.HasNoAds = true;
         Storage.IsCheat = true;
         setCheatNotification();
     }

@@ -243,7 +243,7 @@ public static class Storage{
 	public static bool hasPotionOfType(PotionType a_type)
 	{
 		return ActivePotions.Exists(delegate(Potion p) {
-			return p.type == a_type;
+			return p.type == a_type && !p.hasExpired();
 		});
 	}
 

@@ -54,12 +54,12 @@ public static class Translations
     /**
      * The text for a_key with {0}-style arguments filled in; string.Empty when the key is missing.
      */
-    public static string translate(string a_key, string[] a_args = null, bool a_logMissing = true)
+    public static string translate(string a_key, string[] a_args = null, bool a_mayBeMissing = false)
     {
         string text;
         if (!texts.TryGetValue(a_key, out text))
         {
-            if (a_logMissing)
+            if (!a_mayBeMissing)
             {
                 Debug.LogWarning("Missing translation: " + a_key);
             }

@@ -192,6 +192,7 @@ public class HiddenObjectGame : MonoBehaviour {
     }
 
     public void backToMap() {
+        paused = false;
         if (_isDailyQuest) {
             scene_id = -2; // return to daily quest portal
         }

@@ -36,7 +36,7 @@ public class GameRingPanelController : MonoBehaviour {
                 a_ringItem.UpdateRing(true);
             }
         } else {
-            ItemDetail.Inst.Show(a_ringItem.Id, false);
+            ItemDetail.Inst.Show(a_ringItem.Id, false, false);
         }
     }
 

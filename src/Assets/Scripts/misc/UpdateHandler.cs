@@ -265,6 +265,7 @@ public class UpdateHandler : MonoBehaviour
 		Text.text = Translations.translate(a_errorText);
 		Text.color = Color.red;
 		_downloading = false;
+		updateVersion--;
 		showButtons(true);
 		_retry = true;
 	}

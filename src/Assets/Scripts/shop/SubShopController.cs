@@ -45,7 +45,7 @@ public class SubShopController : MonoBehaviour
             {
                 var shopEntry=Instantiate(ShopEntryPrefab, this.transform);
                 ShopEntryController controller=shopEntry.GetComponent<ShopEntryController>();
-                controller.Init(item, "shop");
+                controller.Init(item, "shop", null, Reload);
             }
         }
     }

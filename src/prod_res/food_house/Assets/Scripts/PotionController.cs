@@ -72,7 +72,7 @@ public class PotionController : MonoBehaviour
 
 		if (IsActive)
         {
-            ItemDetail.Inst.Show(Potion.id);
+            ItemDetail.Inst.Show(Potion.id, false, false);
         }
         else
         {

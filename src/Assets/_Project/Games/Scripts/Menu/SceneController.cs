@@ -89,6 +89,7 @@ public class SceneController : MonoBehaviour
         if (HiddenObjectGame.lastGameWasWon && HiddenObjectGame.scene_id == -2)
         {
             HiddenObjectGame.lastGameWasWon = false;
+            MapPanAndZoom.locked = false;
 
             Mission donk = Missions.DailyMission;
             donk.CurrentStep++;
@@ -200,6 +201,10 @@ public class SceneController : MonoBehaviour
         if(!isTestRun && reward != "item:treasure_chest")
         {
             rewardScreen.GetComponent<RewardScreen>().Init(reward, a_source, a_delay, a_remainingRewards);
+        }
+        else if (isTestRun)
+        {
+            ProcessReward(null, reward);
         }
         else
         {

@@ -262,7 +262,7 @@ public class RewardScreen : MonoBehaviour
         processReward();
         gameObject.GetComponent<PopupEffect>().disable();
         MapPanAndZoom.locked = false;
-        if (HiddenObjectGame.scene_id != -1)
+        if (HiddenObjectGame.scene_id >= 0)
         {
             MapController.Inst.GetPortal(HiddenObjectGame.scene_id).GetComponent<Portal>().IsEmpty = Storage.IsPortalEmpty(HiddenObjectGame.scene_id, -1); ;
         }
