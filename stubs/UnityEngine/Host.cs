@@ -157,8 +157,7 @@ namespace UnityEngine
                     m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 methods[key] = m;
             }
-            if (m == null) return;
-            if (Call(target, m) is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
+            if (m != null) Call(target, m);
         }
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static object Call(object target, MethodInfo m)
@@ -199,7 +198,7 @@ namespace UnityEngine
         }
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name) { tag = src.tag };
             go.SetActive(src.activeSelf);
             map[src] = go;
             if (src.transform is RectTransform) go.AddComponent<RectTransform>();
@@ -265,46 +264,20 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.AddCoroutine(this, routine);
     }
 
-    public class YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    // A coroutine goes on once a frame (the game only yields null).
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        object waitingOn;
-        float waitUntil;
+        readonly IEnumerator routine;
         internal bool done;
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
 
         internal void Advance()
         {
-            if (!owner) { Finish(); return; }
-            if (Time.time < waitUntil) return;
-            if (waitingOn is Coroutine c && !c.done) return;
-            if (waitingOn is CustomYieldInstruction y && y.keepWaiting) return;
-            waitingOn = null;
-            while (stack.Count > 0)
-            {
-                bool moved;
-                try { moved = stack.Peek().MoveNext(); }
-                catch (Exception e) { Debug.LogException(e); Finish(); return; }
-                if (!moved) { stack.Pop(); continue; }
-                var cur = stack.Peek().Current;
-                if (cur is WaitForSeconds w) waitUntil = Time.time + w.seconds;
-                else if (cur is Coroutine || cur is CustomYieldInstruction) waitingOn = cur;
-                else if (cur is IEnumerator e) { stack.Push(e); continue; }
-                return;
-            }
-            Finish();
+            bool moved = false;
+            try { moved = owner && routine.MoveNext(); }
+            catch (Exception e) { Debug.LogException(e); }
+            if (!moved) { done = true; Host.CoroutineDone(this); }
         }
-        void Finish() { done = true; Host.CoroutineDone(this); }
     }
 }

@@ -226,7 +226,7 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public static Camera main => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Camera>())
-            .Where(c => c != null && c.enabled).OrderBy(c => c.CompareTag("MainCamera") ? 0 : 1).FirstOrDefault();
+            .Where(c => c != null && c.enabled).OrderBy(c => c.tag == "MainCamera" ? 0 : 1).FirstOrDefault();
         public float aspect => (float)Screen.width / Screen.height;
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
@@ -337,7 +337,7 @@ namespace UnityEngine
     public partial class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
 
     // A real HTTP GET, made when the request is created; the game's coroutines read isDone/progress/error/bytes.
-    public partial class WWW : CustomYieldInstruction, IDisposable
+    public partial class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly byte[] data = new byte[0];
@@ -360,7 +360,6 @@ namespace UnityEngine
         public string error { get; }
         public byte[] bytes => data;
         public string text => System.Text.Encoding.UTF8.GetString(data);
-        public override bool keepWaiting => false;
         public void Dispose() { }
     }
 }

@@ -181,6 +181,6 @@ public class RulesData
             Assert.False(popup.show("tutorial_first_potions"));
             Assert.True(popup.show("tutorial_fiona"));
         }
-        finally { UnityEngine.Object.DestroyImmediate(go); }
+        finally { UnityEngine.Object.Destroy(go); }
     }
 }

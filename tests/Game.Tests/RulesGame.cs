@@ -180,7 +180,7 @@ public class RulesGame
             Assert.Equal(day, PlayerPrefs.GetInt("StreakDays"));
             return (day, (bool)typeof(DailyRewardScreen).GetField("_hasRewardToday", flags).GetValue(screen));
         }
-        finally { UnityEngine.Object.DestroyImmediate(go); }
+        finally { UnityEngine.Object.Destroy(go); }
     }
 
     [Fact]

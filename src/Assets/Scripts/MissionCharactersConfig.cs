@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/**
- * The characters of the missions, from questcharacters/QuestCharacters.xml:
- * <characters><character name="Fiona" image="fiona" effect="" streamingassets="false"/>...</characters>
- * image names questcharacters/<image>.png; effect names the character's effect object;
- * streamingassets="true" reads the image from the shipped files only.
- */
+// The mission characters, from questcharacters/QuestCharacters.xml.
 public static class MissionCharactersConfig
 {
     public static List<MissionCharacter> Characters = new List<MissionCharacter>();
@@ -31,9 +26,6 @@ public static class MissionCharactersConfig
         }
     }
 
-    /**
-     * A copy of the character with this name; null when there is none.
-     */
     public static MissionCharacter getCharacter(string a_name)
     {
         MissionCharacter character = Characters.Find((MissionCharacter c) => c.Name == a_name);

@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/**
- * Bools, int arrays, string arrays and dates stored in PlayerPrefs.
- * A missing key gives the default.
- */
 public static class PlayerPrefsX
 {
     private const char INT_SEPARATOR = ',';
@@ -56,9 +52,7 @@ public static class PlayerPrefsX
         PlayerPrefs.SetString(a_key, string.Join(INT_SEPARATOR.ToString(), a_values));
     }
 
-    /**
-     * a_defaultValue is the stored form used when the key is missing: string.Empty gives an empty array.
-     */
+    // string.Empty as the default gives an empty array.
     public static string[] GetStringArray(string a_key, string a_defaultValue)
     {
         string stored = PlayerPrefs.GetString(a_key, a_defaultValue);

@@ -2,12 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 
-/**
- * The game's texts by key, from Translations.xml:
- * <translations><t key="some_key">Text {0}</t>...</translations>
- * Updates bring a Translations.xml of the same format (with the keys of their land sets),
- * read over the shipped one. Loaded on first use.
- */
+// Texts by key from Translations.xml; an update brings one of the same form, read over the shipped one.
 public static class Translations
 {
     private const string FILE_NAME = "Translations";
@@ -33,9 +28,6 @@ public static class Translations
         importSetTranslations();
     }
 
-    /**
-     * Reads the translations downloaded by updates over the ones known.
-     */
     public static void importSetTranslations()
     {
         if (_texts == null)
@@ -51,9 +43,6 @@ public static class Translations
         return texts.ContainsKey(a_key);
     }
 
-    /**
-     * The text for a_key with {0}-style arguments filled in; string.Empty when the key is missing.
-     */
     public static string translate(string a_key, string[] a_args = null, bool a_mayBeMissing = false)
     {
         string text;

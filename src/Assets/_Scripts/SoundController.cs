@@ -2,12 +2,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
-/**
- * Plays the game's sounds by name. The sound "music" is in the group "music", every other sound
- * in the group "sfx"; the group "all" holds both. A sound's clip is read from "sounds/<name>"
- * in the data files, unless it was set by UpdateSoundAudioClip.
- * A volume of -1 stands for the sound's default volume.
- */
+// The sound "music" is in the group "music", every other sound in "sfx"; "all" holds both. A volume of -1 is the default.
 public static class SoundController
 {
     private const string GROUP_MUSIC = "music";
@@ -31,9 +26,7 @@ public static class SoundController
     private static List<string> _mutedGroups = new List<string>();
     private static GameObject _host;
 
-    /**
-     * a_loops: 0 loops until stopped, 1 plays once. a_fadeIn and a_delay in seconds.
-     */
+    // a_loops: 0 loops until stopped.
     public static void playSound(string a_name, int a_loops = 1, float a_volume = -1f, float a_fadeIn = 0f, float a_delay = 0f, float a_pitch = 1f)
     {
         Sound sound = getSound(a_name);
@@ -94,9 +87,6 @@ public static class SoundController
         fadeTo(sound, a_volume, a_duration, null);
     }
 
-    /**
-     * Replaces the clip of a sound; a sound that was playing stops.
-     */
     public static void UpdateSoundAudioClip(string a_name, AudioClip a_clip)
     {
         Sound sound = getSound(a_name);

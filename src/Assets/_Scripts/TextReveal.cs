@@ -1,9 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-/**
- * Shows a text on its label letter by letter.
- */
 public class TextReveal : MonoBehaviour
 {
     public TextMeshProUGUI label;

@@ -2,9 +2,6 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine;
 
-/**
- * A short message on the GlobalUICanvas, shown for some seconds.
- */
 public class TutorialPopupSmall : MonoBehaviour
 {
     public static TutorialPopupSmall Inst;
@@ -21,11 +18,7 @@ public class TutorialPopupSmall : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    /**
-     * Shows the text of a_keyOrText (a translation key, or else the text itself) for a_seconds.
-     * With a_onlyOnce a message shown before is not shown again (recorded in Storage);
-     * with a_closeOnTap a tap closes it early.
-     */
+    // a_keyOrText: a translation key, else the text itself.
     public void show(string a_keyOrText, float a_seconds = 3f, bool a_onlyOnce = false, bool a_closeOnTap = false)
     {
         if (a_onlyOnce)

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 
-/**
- * One xml element: its attributes and its child elements grouped by name.
- * A path alternates element names and indexes and may end with "@attribute":
- * "data>0>items>0>item" is a node list, "data>0>items>0>item>3>@id" a value.
- */
+// A path alternates element names and indexes and may end with an attribute: "data>0>items>0>item>3>@id".
 public class XMLNode
 {
     internal string tagName = string.Empty;
@@ -27,9 +23,6 @@ public class XMLNode
         list.Add(a_child);
     }
 
-    /**
-     * The nodes at the path; an empty list when the path leads nowhere.
-     */
     public List<XMLNode> GetNodeList(string a_path)
     {
         string[] parts = a_path.Split('>');
@@ -42,9 +35,6 @@ public class XMLNode
         return list;
     }
 
-    /**
-     * The attribute value at the path; string.Empty when the node or the attribute is missing.
-     */
     public string GetValue(string a_path)
     {
         string[] parts = a_path.Split('>');

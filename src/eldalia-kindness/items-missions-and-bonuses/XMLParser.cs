@@ -1,8 +1,5 @@
 using System.Xml;
 
-/**
- * Parses xml text into XMLNodes, read by paths such as "data>0>items>0>item>3>@id".
- */
 public class XMLParser
 {
     public XMLNode Parse(string a_xmlText)

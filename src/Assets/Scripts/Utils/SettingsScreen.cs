@@ -2,11 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 
-/**
- * The settings popup on the GlobalUICanvas: music and sound volumes and notifications.
- * Its mute, reset and restore purchases buttons are their own components (MuteButton, ResetButton, IAP).
- * Opening it pauses the game (Event_SetPause), closing it continues.
- */
+// Opening it pauses the game (Event_SetPause), closing it continues.
 public class SettingsScreen : MonoBehaviour
 {
     public static SettingsScreen Inst;

@@ -1,7 +1,4 @@
-/**
- * What a CollectionItem is. The collection item comes first: CollectionItem takes default(ItemType) for it.
- * The names are the type values of ItemsAndCollections.xml.
- */
+// collectable comes first: CollectionItem takes default(ItemType) for it.
 public enum ItemType
 {
     collectable,

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/**
- * The player's progress over all lands, from 0 to 1: unlocked portals,
- * collection items found and missions completed, out of all there are.
- */
+// Unlocked portals, found collection items and completed missions of all lands, out of all there are.
 public class ProgressController : MonoBehaviour
 {
     private const int ALL_LANDS = -2;

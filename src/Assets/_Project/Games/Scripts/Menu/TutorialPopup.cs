@@ -2,10 +2,6 @@ using System;
 using TMPro;
 using UnityEngine;
 
-/**
- * The tutorial popup on the GlobalUICanvas: the text for a tutorial key, closed by its button.
- * A tutorial shows once; Storage records which were shown.
- */
 public class TutorialPopup : MonoBehaviour
 {
     public static TutorialPopup Inst;
@@ -20,10 +16,7 @@ public class TutorialPopup : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    /**
-     * Returns whether the tutorial showed: not when a_onlyOnce and it was shown before,
-     * nor while another tutorial is showing. a_callback is called when it closes.
-     */
+    // Whether it showed: not if shown before (a_onlyOnce), nor while another one shows.
     public bool show(string a_key, Action a_callback = null, bool a_onlyOnce = true)
     {
         if (a_onlyOnce && Storage.hasTutorialBeenShown(a_key))
