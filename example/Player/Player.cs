@@ -1,6 +1,6 @@
 // The Player: plays the engine's part for the game's code. It registers a builder for each scene the game
 // loads, sets the identity, data paths and screen, runs frames at a fixed step and reads commands:
-//   click NAME [N] | touch X Y | key escape | wait SECONDS | show | quit
+//   click NAME [N] | touch X Y | drag X1 Y1 X2 Y2 | pinch X Y FROM TO | key escape | wait SECONDS | show | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +53,11 @@ public class Player
         {
             case "click": Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1); break;
             case "touch": Touch(new Vector2(float.Parse(words[1]), float.Parse(words[2]))); break;
+            case "drag": Fingers((new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4])))); break;
+            case "pinch":
+                float x = float.Parse(words[1]), y = float.Parse(words[2]), from = float.Parse(words[3]) / 2, to = float.Parse(words[4]) / 2;
+                Fingers((new Vector2(x - from, y), new Vector2(x - to, y)), (new Vector2(x + from, y), new Vector2(x + to, y)));
+                break;
             case "key": if (words[1] == "escape") { Input.SetKeyDown(KeyCode.Escape); Step(1); } break;
             case "wait": Step(Mathf.Max(1, Mathf.RoundToInt(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) / FrameTime))); break;
             case "show": Debug.output.Write(Show()); break;
@@ -92,10 +97,10 @@ public class Player
         }
         else if (go.GetComponents<MonoBehaviour>().Any(m => HasMouseHandler(m)))
         {
-            Input.SetMouse(screen);
+            Input.SetTouch(screen, TouchPhase.Began); // the finger that taps it, as the scripts see it in these frames
             foreach (var m in go.GetComponents<MonoBehaviour>()) Host.Send(m, "OnMouseDown");
             Step(1);
-            Input.SetMouse(screen);
+            Input.SetTouch(screen, TouchPhase.Ended);
             foreach (var m in go.GetComponents<MonoBehaviour>()) Host.Send(m, "OnMouseUp");
             Step(1);
         }
@@ -118,6 +123,20 @@ public class Player
         Step(1);
         Input.SetTouch(position, TouchPhase.Ended);
         Step(1);
+    }
+
+    // Fingers that go down at their first points, move to their last over some frames and lift there.
+    static void Fingers(params (Vector2 from, Vector2 to)[] fingers)
+    {
+        const int moves = 10;
+        for (int i = 0; i <= moves + 1; i++)
+        {
+            var phase = i == 0 ? TouchPhase.Began : i <= moves ? TouchPhase.Moved : TouchPhase.Ended;
+            Input.SetTouches(fingers.Select((f, id) => new UnityEngine.Touch { fingerId = id, phase = phase,
+                position = f.from + (f.to - f.from) * (Mathf.Min(i, moves) / (float)moves),
+                deltaPosition = phase == TouchPhase.Moved ? (f.to - f.from) / moves : Vector2.zero }).ToArray());
+            Step(1);
+        }
     }
 
     // The screen as text: each visible text, each active button and the sprite of each active renderer or image

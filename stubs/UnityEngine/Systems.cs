@@ -46,13 +46,14 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
 
         // Set by the host for the coming frame; cleared after it.
-        public static void SetTouch(Vector2 position, TouchPhase phase)
+        public static void SetTouch(Vector2 position, TouchPhase phase) => SetTouches(new Touch { position = position, phase = phase, tapCount = 1 });
+        // Several fingers at once; the mouse follows the first.
+        public static void SetTouches(params Touch[] touches)
         {
-            frameTouches = new[] { new Touch { position = position, phase = phase, tapCount = 1 } };
-            mousePosition = position;
-            mouseDown = phase == TouchPhase.Began;
+            frameTouches = touches;
+            mousePosition = touches[0].position;
+            mouseDown = touches[0].phase == TouchPhase.Began;
         }
-        public static void SetMouse(Vector3 position) => mousePosition = position;
         public static void SetKeyDown(KeyCode k) => keysDown.Add(k);
         internal static void EndFrame() { frameTouches = new Touch[0]; keysDown.Clear(); mouseDown = false; }
     }

@@ -27,8 +27,11 @@ public class MapJobsTests
         }
         // The teapot is lost from its portal: the integrity check at the next start puts it back in the open portal.
         PlayerSession.SetPrefs(data, ("portalrewards0", Play.Pref(data, "portalrewards0").Replace("item:teapot", "item:energy_50")));
+        Play.AddUpdate1(data); // a second land gives the map room to pan
         using var again = new PlayerSession("map", data);
-        Assert.Contains("Reward(Clone)/label: Teapot", again.Run(Play.D + "\nclick map/portal(Clone) 1\nwait 1\nshow"));
+        // A drag takes portal 1 under the bottom bar, out of a click's reach, and a drag back brings it into view.
+        Assert.DoesNotContain("LevelStartScreen/header", again.Run(Play.D + "\ndrag 540 900 540 880\nwait 1\nclick map/portal(Clone) 1\nwait 1\nshow"));
+        Assert.Contains("Reward(Clone)/label: Teapot", again.Run("drag 540 880 540 900\nwait 1\nclick map/portal(Clone) 1\nwait 1\nshow"));
     }
 
     [Fact]
