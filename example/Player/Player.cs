@@ -89,7 +89,6 @@ public class Player
         var screen = ScreenPosition(go);
         if (button != null)
         {
-            if (!button.interactable || !button.enabled) { Debug.output.WriteLine(name + " is not interactable"); return; }
             EventSystem.current?.SetSelectedGameObject(go);
             button.onClick.Invoke();
             Input.SetTouch(screen, TouchPhase.Ended); // the tap that clicked it, as the scripts see it in that frame
@@ -132,9 +131,9 @@ public class Player
         for (int i = 0; i <= moves + 1; i++)
         {
             var phase = i == 0 ? TouchPhase.Began : i <= moves ? TouchPhase.Moved : TouchPhase.Ended;
-            Input.SetTouches(fingers.Select((f, id) => new UnityEngine.Touch { fingerId = id, phase = phase,
+            Input.SetTouches(fingers.Select(f => new UnityEngine.Touch { phase = phase,
                 position = f.from + (f.to - f.from) * (Mathf.Min(i, moves) / (float)moves),
-                deltaPosition = phase == TouchPhase.Moved ? (f.to - f.from) / moves : Vector2.zero }).ToArray());
+                deltaPosition = phase == TouchPhase.Moved ? (f.to - f.from) / moves : default }).ToArray());
             Step(1);
         }
     }
@@ -152,7 +151,7 @@ public class Player
                 if (c is Graphic g && g.color.a == 0) continue;
                 if (c is TMPro.TMP_Text tmp && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) lines.Add("text   " + path + ": " + tmp.text.Replace("\n", " | "));
                 else if (c is Text text && text.enabled && !string.IsNullOrEmpty(text.text)) lines.Add("text   " + path + ": " + text.text.Replace("\n", " | "));
-                else if (c is Button b && b.enabled) lines.Add("button " + path + (b.interactable ? "" : " (not interactable)"));
+                else if (c is Button b && b.enabled) lines.Add("button " + path);
                 else if (c is SpriteRenderer sr && sr.enabled && sr.sprite != null) lines.Add("sprite " + path + ": " + sr.sprite.name);
                 else if (c is Image img && img.enabled && img.sprite != null) lines.Add("image  " + path + ": " + img.sprite.name);
             }

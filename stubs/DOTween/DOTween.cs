@@ -37,7 +37,6 @@ namespace DG.Tweening
         internal readonly float duration;
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
-        internal Ease ease = Ease.OutQuad;
         internal bool unscaledTime;
         internal TweenCallback onComplete;
         internal TweenCallback onStepComplete;
@@ -182,11 +181,7 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T tween, Ease ease) where T : Tween
-        {
-            tween.ease = ease;
-            return tween;
-        }
+        public static T SetEase<T>(this T tween, Ease ease) where T : Tween => tween; // easing is linear here
 
         public static T SetLoops<T>(this T tween, int loops) where T : Tween
         {

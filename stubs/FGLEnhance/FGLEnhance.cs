@@ -8,9 +8,8 @@ public static class FGLEnhance
 {
     public enum RewardType { Reward }
 
-    // Test hook: when true, a rewarded ad is ready and showing it grants StandInRewardAmount.
+    // Test hook: when true, a rewarded ad is ready and showing it grants its reward.
     public static bool StandInRewardedAdReady;
-    public static int StandInRewardAmount = 1;
 
     public static bool IsRewardedAdReady(string placement)
     {
@@ -27,7 +26,7 @@ public static class FGLEnhance
             return;
         }
         Debug.Log("FGLEnhance: rewarded ad shown (" + placement + ")");
-        if (onRewardGranted != null) onRewardGranted(RewardType.Reward, StandInRewardAmount);
+        if (onRewardGranted != null) onRewardGranted(RewardType.Reward, 1);
     }
 
     public static void ShowInterstitialAd(string placement)

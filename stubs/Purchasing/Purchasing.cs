@@ -36,7 +36,7 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public bool availableToPurchase => true;
-        public bool hasReceipt => StandInStore.HasReceipt(definition.id);
+        public bool hasReceipt => StandInStore.receipts.Contains(definition.id);
     }
 
     public class ProductCollection
@@ -123,15 +123,10 @@ namespace UnityEngine.Purchasing
     // The test hooks of the billing stand-in. Only tests set them.
     public static class StandInStore
     {
-        static readonly HashSet<string> receipts = new HashSet<string>();
+        internal static readonly HashSet<string> receipts = new HashSet<string>();
 
         // When true, a purchase goes through (ProcessPurchase) instead of failing as declined.
         public static bool ApprovePurchases;
-
-        // Gives the product a receipt, as if it had been bought before.
-        public static void GiveReceipt(string productId) => receipts.Add(productId);
-
-        internal static bool HasReceipt(string productId) => receipts.Contains(productId);
     }
 
     class StandInStoreController : IStoreController, IExtensionProvider, IAppleExtensions
@@ -156,7 +151,7 @@ namespace UnityEngine.Purchasing
                 return;
             }
             Debug.Log("Store: purchase of " + product.definition.id + " approved");
-            if (product.definition.type == ProductType.NonConsumable) StandInStore.GiveReceipt(product.definition.id);
+            if (product.definition.type == ProductType.NonConsumable) StandInStore.receipts.Add(product.definition.id);
             listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 

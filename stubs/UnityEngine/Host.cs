@@ -14,7 +14,7 @@ namespace UnityEngine
         // Raised once a frame after every Update and LateUpdate (the tween library advances on it).
         public static event Action OnFrame;
         public static bool quitRequested;
-        public static bool loading;
+        internal static bool loading;
 
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         static readonly List<GameObject> roots = new List<GameObject>();

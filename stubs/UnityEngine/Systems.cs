@@ -27,12 +27,10 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
-        public int tapCount;
     }
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static partial class Input
     {
@@ -46,7 +44,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
 
         // Set by the host for the coming frame; cleared after it.
-        public static void SetTouch(Vector2 position, TouchPhase phase) => SetTouches(new Touch { position = position, phase = phase, tapCount = 1 });
+        public static void SetTouch(Vector2 position, TouchPhase phase) => SetTouches(new Touch { position = position, phase = phase });
         // Several fingers at once; the mouse follows the first.
         public static void SetTouches(params Touch[] touches)
         {
@@ -86,7 +84,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float def = 0f) => Values.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : def;
         public static string GetString(string key, string def = "") => Values.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.String ? e.GetString() : def;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static void Save()
         {
@@ -118,7 +115,6 @@ namespace UnityEngine
         // Where the log goes: standard output unless the host says otherwise.
         public static TextWriter output = Console.Out;
         public static void Log(object message) => Write(message?.ToString() ?? "Null", "", LogType.Log);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(message?.ToString(), "", LogType.Warning);
         public static void LogError(object message) => Write(message?.ToString(), "", LogType.Error);
         // The stack trace with its frames as Unity writes them: "Class.Method (args) ..."
@@ -192,7 +188,6 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         public Material material = new Material();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
     public enum SpriteDrawMode { Simple, Sliced, Tiled }
     public partial class SpriteRenderer : Renderer
@@ -201,14 +196,14 @@ namespace UnityEngine
         public SpriteDrawMode drawMode;
         public Vector2 size;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
         public override Bounds bounds
         {
             get
             {
                 if (sprite == null) return base.bounds;
                 var b = sprite.bounds; var s = transform.lossyScale;
-                var c = new Vector3(flipX ? -b.center.x : b.center.x, flipY ? -b.center.y : b.center.y); // a flip mirrors the sprite about its pivot
+                var c = new Vector3(flipX ? -b.center.x : b.center.x, b.center.y); // a flip mirrors the sprite about its pivot
                 return new Bounds(transform.TransformPoint(c), new Vector3(Math.Abs(b.size.x * s.x), Math.Abs(b.size.y * s.y), 0));
             }
         }
@@ -217,14 +212,11 @@ namespace UnityEngine
     public partial class Material
     {
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        public Color color = Color.white;
         public void SetTexture(string name, Texture t) => textures[name] = t;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     public partial class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public static Camera main => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Camera>())
             .Where(c => c != null && c.enabled).OrderBy(c => c.tag == "MainCamera" ? 0 : 1).FirstOrDefault();
@@ -250,7 +242,7 @@ namespace UnityEngine
     public partial class BoxCollider : Collider { }
     public partial class Collider2D : Behaviour { }
     public partial class CircleCollider2D : Collider2D { }
-    public partial class Collision2D { public GameObject gameObject; public Collider2D collider; }
+    public partial class Collision2D { public GameObject gameObject; }
     public struct RaycastHit
     {
         public Collider collider;
@@ -273,21 +265,15 @@ namespace UnityEngine
     public enum RigidbodyConstraints { None = 0, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64 }
     public partial class Rigidbody : Component
     {
-        public bool isKinematic, useGravity = true;
-        public float mass = 1f;
-        public Vector3 velocity, angularVelocity;
+        public bool isKinematic;
         public RigidbodyConstraints constraints;
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += force / mass;
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += torque / mass;
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { }
     }
-    public partial class Rigidbody2D : Component
-    {
-        public float angularVelocity, gravityScale = 1f;
-        public Vector2 velocity;
-    }
+    public partial class Rigidbody2D : Component { public float angularVelocity; }
 
-    public partial class Light : Behaviour { public float intensity = 1f; public Color color = Color.white; }
+    public partial class Light : Behaviour { public float intensity = 1f; }
 
     public partial class ParticleSystem : Component
     {
@@ -302,9 +288,7 @@ namespace UnityEngine
 
     public partial class AudioClip : Object
     {
-        public float length;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name };
     }
     public partial class AudioSource : Behaviour
     {

@@ -69,7 +69,6 @@ namespace UnityEngine.EventSystems
         static EventSystem currentSystem;
         public static EventSystem current { get => currentSystem ? currentSystem : null; set => currentSystem = value; }
         public GameObject currentSelectedGameObject { get; private set; }
-        public bool enabledInput = true;
         void OnEnable() { current = this; }
         public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
 
@@ -107,12 +106,11 @@ namespace UnityEngine
     {
         float alpha = 1f;
         public void SetAlpha(float a) => alpha = a;
-        public float GetAlpha() => alpha;
     }
     public partial class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
+        public bool blocksRaycasts = true;
     }
 }
 
@@ -134,19 +132,14 @@ namespace UnityEngine.UI
 
     public partial class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
         public bool preserveAspect;
     }
     public partial class RawImage : MaskableGraphic { public Texture texture; }
     public partial class Text : MaskableGraphic { public string text = ""; public int fontSize = 14; }
 
-    public partial class Selectable : UIBehaviour
-    {
-        public bool interactable = true;
-    }
+    public partial class Selectable : UIBehaviour { }
     public partial class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
@@ -154,13 +147,12 @@ namespace UnityEngine.UI
     }
     public partial class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
         public Vector2 normalizedPosition;
         public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
     }
     public partial class LayoutGroup : UIBehaviour { public float spacing; }
     public partial class VerticalLayoutGroup : LayoutGroup { }
-    public partial class Shadow : UIBehaviour { public Color effectColor = Color.black; public Vector2 effectDistance = new Vector2(1, -1); }
+    public partial class Shadow : UIBehaviour { }
     public partial class Outline : Shadow { }
 }
 

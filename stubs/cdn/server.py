@@ -20,7 +20,7 @@ The query string is ignored and any <game> name is accepted.
 (paths relative to that folder); likewise _update_N.zip from _update_N/.
 Anything else, including past the last update, is 404.
 
-Usage:  python3 stubs/cdn/server.py [PORT] [--fail-get] [--quiet] [--root DIR]
+Usage:  python3 stubs/cdn/server.py [PORT] [--fail-get] [--quiet]
 """
 
 import argparse
@@ -109,14 +109,12 @@ class Server(ThreadingHTTPServer):
 def main():
     p = argparse.ArgumentParser(description="Stand-in for cdn.gamestudio.example (game content updates).")
     p.add_argument("port", nargs="?", type=int, default=8765, help="port on 127.0.0.1 (default 8765; 0 = any free)")
-    p.add_argument("--root", default=os.path.dirname(os.path.abspath(__file__)),
-                   help="folder holding update_N/ folders (default: this script's folder)")
     p.add_argument("--fail-get", action="store_true",
                    help="answer 500 to every GET of an existing update (HEAD still 200)")
     p.add_argument("--quiet", action="store_true", help="no per-request log lines")
     a = p.parse_args()
 
-    srv = Server(("127.0.0.1", a.port), os.path.abspath(a.root), a.fail_get, a.quiet)
+    srv = Server(("127.0.0.1", a.port), os.path.dirname(os.path.abspath(__file__)), a.fail_get, a.quiet)
 
     def stop(signum, frame):
         # shutdown() waits for serve_forever() to return, so run it off this thread

@@ -10,60 +10,42 @@ public class LevelTests
         Regex.Matches(screen, @"ItemsPanel/ImagePanel/(\w+):").Select(m => m.Groups[1].Value).ToArray();
 
     [Fact]
-    public void FindingEveryListedItemWinsTheLevelAndGoesBackToTheMap()
+    public void FindingEveryListedItemWinsTheLevelWhileWrongTapsAndThePauseHoldTapsBackAndQuitLeaves()
     {
-        using var player = new PlayerSession("game");
-        var screen = player.Run("wait 2\nclick close\nshow");
-        Assert.Equal(new[] { "lamp", "key", "book", "cup" }, ToFind(screen));
-        var log = "";
-        for (int found = 0; ToFind(screen).Length > 0; found++)
+        using (var player = new PlayerSession("game"))
         {
-            Assert.True(found < 5, "the level does not end");
-            var item = ToFind(screen)[0];
-            log += player.Run("click Scene/" + item + "\nwait 1");
-            Assert.Contains("trying to remove: " + item, log);
-            Assert.DoesNotContain("ImagePanel/" + item + ":", screen = player.Run("click TutorialPopup/close\nshow"));
+            var screen = player.Run("wait 2\nclick close\nclick PauseButton\nshow");
+            Assert.Equal(new[] { "lamp", "key", "book", "cup" }, ToFind(screen));
+            Assert.Contains("button Canvas/PauseScreen/ContinueButton", screen);
+            Assert.DoesNotContain("trying to remove", player.Run("click Scene/lamp"));
+            var log = player.Run("click ContinueButton\nwait 1");
+            for (int found = 0; ToFind(screen).Length > 0; found++)
+            {
+                Assert.True(found < 5, "the level does not end");
+                var item = ToFind(screen)[0];
+                if (found == 4) // the last one after too many wrong taps, which lock the picture for a while
+                {
+                    Assert.Contains("Too many wrong taps", player.Run(string.Concat(Enumerable.Repeat("touch 540 1000\n", 5)) + "show"));
+                    Assert.DoesNotContain("trying to remove", player.Run("click Scene/" + item));
+                    player.Run("wait 5");
+                }
+                log += player.Run("click Scene/" + item + "\nwait 1");
+                Assert.Contains("trying to remove: " + item, log);
+                Assert.DoesNotContain("ImagePanel/" + item + ":", screen = player.Run("click TutorialPopup/close\nshow"));
+            }
+            log += player.Run("wait 5\nshow");
+            Assert.Contains("Track: win_portal portal=0-0", log);
+            var coins = Regex.Match(log, @"LevelEndScreen/coinsWonLine/coins: ([1-9]\d*)").Groups[1].Value;
+            Assert.NotEmpty(coins);
+            Assert.Contains("== scene map", player.Run("key escape\nwait 1\nclick next\nwait 1\nshow")); // next, even while the back key pauses
+            Assert.Equal(1, player.CallStatic("Storage", "getScenePlays", 0, -1));
+            Assert.Contains("TopBar/coin_value: " + coins + "\n", player.Run("wait 2\nshow"));
         }
-        log += player.Run("wait 5\nshow");
-        Assert.Contains("Track: win_portal portal=0-0", log);
-        Assert.Matches(@"LevelEndScreen/coinsWonLine/coins: [1-9]", log);
-        Assert.Contains("== scene map", player.Run("key escape\nwait 1\nclick next\nwait 1\nshow")); // next, even while the back key pauses
-        Assert.Equal(1, player.CallStatic("Storage", "getScenePlays", 0, -1));
-        Assert.Contains("TopBar/coin_value: 10", player.Run("wait 2\nshow"));
-    }
-
-    [Fact]
-    public void APortalPlayedOftenAsksForShadows()
-    {
-        var data = System.IO.Directory.CreateTempSubdirectory("player").FullName;
-        PlayerSession.SetPrefs(data, ("scenePlays", "4" + string.Concat(Enumerable.Repeat(",0", 19))));
-        using var player = new PlayerSession("game", data);
-        Assert.NotEmpty(ToFind(player.Run("wait 2\nclick close\nshow")));
-        Assert.Contains("searchmode=shadows", player.Run("click PauseButton\nclick QuitButton\nwait 1"));
-    }
-
-    [Fact]
-    public void WrongTapsLockThePictureForAWhile()
-    {
-        using var player = new PlayerSession("game");
-        var screen = player.Run("wait 2\nclick close\n" + string.Concat(Enumerable.Repeat("touch 540 1000\n", 5)) + "show");
-        Assert.Contains("TutorialPopupSmall/text: Too many wrong taps", screen);
-        Assert.DoesNotContain("trying to remove", player.Run("click Scene/lamp"));
-        Assert.Contains("trying to remove: lamp", player.Run("wait 5\nclick Scene/lamp"));
-    }
-
-    [Fact]
-    public void PauseStopsTapsUntilContinueAndTheBackKeyOrQuitLeaveTheLevel()
-    {
-        using var player = new PlayerSession("game");
-        var screen = player.Run("wait 2\nclick close\nclick PauseButton\nshow");
-        Assert.Contains("button Canvas/PauseScreen/ContinueButton", screen);
-        Assert.DoesNotContain("trying to remove", player.Run("click Scene/lamp"));
-        Assert.Contains("trying to remove: lamp", player.Run("click ContinueButton\nwait 1\nclick Scene/lamp\nwait 1"));
-        Assert.Contains("button Canvas/PauseScreen/QuitButton", player.Run("key escape\nshow"));
-        var log = player.Run("click QuitButton\nwait 1\nshow");
-        Assert.Contains("Track: quit_portal portal=0-0", log);
-        Assert.Contains("== scene map", log);
+        using var again = new PlayerSession("game");
+        Assert.Contains("button Canvas/PauseScreen/QuitButton", again.Run("wait 2\nclick close\nkey escape\nshow"));
+        var left = again.Run("click QuitButton\nwait 1\nshow");
+        Assert.Contains("Track: quit_portal portal=0-0", left);
+        Assert.Contains("== scene map", left);
     }
 
     [Fact]

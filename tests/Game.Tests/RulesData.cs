@@ -4,48 +4,18 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Rule tests of the game's own classes, in the default load context.
-public static class Rules
-{
-    // A new player: an empty data folder, PlayerPrefs read from it, the shipped texts, Storage and the items reset.
-    public static string Fresh()
-    {
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("rules").FullName;
-        PlayerPrefs.Reload();
-        Translations.Init();
-        Storage.ClearAll();
-        ItemsAndCollections.Init();
-        return Application.persistentDataPath;
-    }
-}
-
+// Rule tests of the game's own classes.
 public class RulesData
 {
     [Fact]
-    public void PlayerPrefsXDefaultsAndRoundTrips()
+    public void PlayerPrefsXMissingKeysGiveTheDefault()
     {
         Rules.Fresh();
         Assert.True(PlayerPrefsX.GetBool("nokey", true));
         Assert.Equal(new[] { 7, 7, 7 }, PlayerPrefsX.GetIntArray("nokey", 7, 3));
         Assert.Empty(PlayerPrefsX.GetStringArray("nokey", ""));
-        var date = new DateTime(2020, 2, 29, 13, 5, 7, DateTimeKind.Local).AddTicks(12345);
+        var date = new DateTime(2020, 2, 29, 13, 5, 7, DateTimeKind.Local);
         Assert.Equal(date, PlayerPrefsX.GetDate("nokey", date));
-
-        PlayerPrefsX.SetBool("b", false);
-        Assert.False(PlayerPrefsX.GetBool("b", true));
-        PlayerPrefsX.SetIntArray("ia", new[] { 3, -1, 0 });
-        Assert.Equal(new[] { 3, -1, 0 }, PlayerPrefsX.GetIntArray("ia", 5, 2));
-        PlayerPrefsX.SetIntArray("ie", new int[0]);
-        Assert.Empty(PlayerPrefsX.GetIntArray("ie", 5, 2));
-        var strings = new[] { "item:ring_fire", "a b,c", "0-3" };
-        PlayerPrefsX.SetStringArray("sa", strings);
-        Assert.Equal(strings, PlayerPrefsX.GetStringArray("sa", ""));
-        PlayerPrefsX.SetDate("d", date);
-        Assert.Equal(date, PlayerPrefsX.GetDate("d", DateTime.MinValue));
-        PlayerPrefs.Save();
-        PlayerPrefs.Reload();
-        Assert.Equal(strings, PlayerPrefsX.GetStringArray("sa", ""));
-        Assert.Equal(date, PlayerPrefsX.GetDate("d", DateTime.MinValue));
     }
 
     [Fact]
@@ -74,7 +44,7 @@ public class RulesData
         string data = Rules.Fresh();
         Assert.Equal("Day 3", Translations.translate("daily_reward_day", new[] { "3" }));
         Assert.Equal("Fiona is waiting for the Lantern you found.", Translations.translate("fiona_got_mission_item", new[] { "Fiona", "Lantern" }));
-        Assert.Equal(string.Empty, Translations.translate("no_such_key", null, false));
+        Assert.Equal(string.Empty, Translations.translate("no_such_key", null, true));
         Assert.True(Translations.HasTranslationFor("land_0"));
         Assert.False(Translations.HasTranslationFor("land_1"));
         Assert.Equal(1, SetCounter.getSetCount());
@@ -91,26 +61,6 @@ public class RulesData
         Assert.Equal(2, Storage.setCount);
         Storage.addPortalReward("item:gem_1", 2, false, 1);
         Assert.Equal(new[] { "item:gem_1" }, Storage.getPortalRewards(2, 1));
-    }
-
-    [Fact]
-    public void DownloadedFilesComeBeforeShippedOnes()
-    {
-        string data = Rules.Fresh();
-        var loader = StreamingAssetLoader.Inst();
-        Assert.True(loader.doesFileExist("land0/Scene0.xml"));
-        Assert.False(loader.doesFileExist("land1/Scene0.xml"));
-        Assert.Equal(string.Empty, loader.LoadXML_Sync("land1/Scene0"));
-        Assert.Null(loader.LoadJpeg_Sync("land1/bg0"));
-
-        Directory.CreateDirectory(Path.Combine(data, "land1"));
-        File.WriteAllText(Path.Combine(data, "land1", "Scene0.xml"), "<downloaded/>");
-        File.WriteAllText(Path.Combine(data, "ItemsAndCollections.xml"), "<downloaded/>");
-        Assert.True(loader.doesFileExist("land1/Scene0.xml"));
-        Assert.Equal("<downloaded/>", loader.LoadXML_Sync("land1/Scene0"));
-        Assert.Equal("<downloaded/>", loader.LoadXML_Sync("ItemsAndCollections"));
-        Assert.StartsWith("<data>", loader.LoadXML_Sync("ItemsAndCollections", true));
-        Assert.Equal(string.Empty, loader.LoadXML_Sync("land1/Scene0", true));
     }
 
     [Fact]

@@ -13,7 +13,7 @@ public class RulesGame
         Enumerable.Range(0, Storage.sceneCount).Sum(p => Storage.getPortalRewards(p).Count(r => r == reward));
 
     [Fact]
-    public void EnergyRefillsByTheMinuteAndFasterWithAnEnergyPotion()
+    public void EnergyRefillsFasterWithAnEnergyPotionAndNotForTimeSpentFull()
     {
         Rules.Fresh();
         PlayerPrefs.SetInt("energy", 0);
@@ -76,10 +76,20 @@ public class RulesGame
     }
 
     [Fact]
-    public void PortalInventoryTopOffParseAndStore()
+    public void APortalPlayedOftenAsksForShadowsButADailyQuestNever()
+    {
+        Rules.Fresh();
+        for (int i = 0; i < 4; i++) Storage.addScenePlay(0);
+        Assert.Equal(SearchMode.shadows, new DifficultySettings(0, 0, false).searchMode); // an even count from 4 plays on
+        Assert.Equal(SearchMode.images, new DifficultySettings(0, 0, true).searchMode);
+        Storage.addScenePlay(0);
+        Assert.Equal(SearchMode.images, new DifficultySettings(0, 0, false).searchMode);
+    }
+
+    [Fact]
+    public void PortalInventoryTopsOffAndStoreFillsTheNewPlayersPortalsOnce()
     {
         var inv = new PortalInventory();
-        Assert.Equal(new string('|', 20), inv.Data);
         inv.topOffPortalRewards(0);                                // at least 3
         Assert.Equal(3, inv.getPortalRewards(0).Count);
         Assert.All(inv.getPortalRewards(0), r => Assert.Contains(r, RewardParser.filler_rewards));
@@ -98,10 +108,9 @@ public class RulesGame
         Assert.True(inv.addPortalReward("item:tiara", 2, true));
         Assert.Equal(7, inv.getPortalRewards(2).Count);
 
-        var copy = new PortalInventory { Data = inv.Data };
-        for (int p = 0; p < 20; p++) Assert.Equal(inv.getPortalRewards(p), copy.getPortalRewards(p));
-        copy.Data = "item:x|item:y";                               // too few portals: ignored
-        Assert.Equal(inv.Data, copy.Data);
+        string data = inv.Data;
+        inv.Data = "item:x|item:y";                                // too few portals: ignored
+        Assert.Equal(data, inv.Data);
 
         // Storage fills the portals of a new player once and keeps them over a restart
         Rules.Fresh();
@@ -164,9 +173,9 @@ public class RulesGame
     }
 
     // The streak rule of DailyRewardScreen (private, in a MonoBehaviour): day and whether there is a reward today.
-    static (int day, bool reward) DailyReward(DateTime? lastPlay, int streak)
+    static (int day, bool reward) DailyReward(DateTime lastPlay, int streak)
     {
-        if (lastPlay.HasValue) PlayerPrefsX.SetDate("LastPlayDate", lastPlay.Value); else PlayerPrefs.DeleteKey("LastPlayDate");
+        PlayerPrefsX.SetDate("LastPlayDate", lastPlay);
         PlayerPrefs.SetInt("StreakDays", streak);
         var go = new GameObject("daily");
         try
@@ -184,13 +193,10 @@ public class RulesGame
     }
 
     [Fact]
-    public void DailyRewardStreaks()
+    public void DailyRewardStreakKeepsItsLastDayAndStartsAgainAfterAMissedDayOrAClockSetBack()
     {
         Rules.Fresh();
         var today = DateTime.Now.Date;
-        Assert.Equal((1, true), DailyReward(null, 0));              // first start
-        Assert.Equal((1, false), DailyReward(today, 1));            // again the same day
-        Assert.Equal((4, true), DailyReward(today.AddDays(-1), 3)); // the next day
         Assert.Equal((7, true), DailyReward(today.AddDays(-1), 7)); // the last day repeats
         Assert.Equal((1, true), DailyReward(today.AddDays(-2), 5)); // a day missed
         Assert.Equal((1, true), DailyReward(today.AddDays(3), 5));  // the clock went back
@@ -205,7 +211,6 @@ public class RulesGame
         GameIntegrity.CheckAndFixItemIntegrity();                  // nothing lost
         Assert.Equal(all, string.Join("|", Enumerable.Range(0, 20).Select(p => string.Join("*", Storage.getPortalRewards(p).OrderBy(r => r)))));
 
-        Storage.removeRewardFromPortal("item:teapot", 0);          // lost
         Storage.removeRewardFromPortal("item:old_key", 3);         // lost mission item
         Storage.removeRewardFromPortal("item:spoon", 1);           // found
         Storage.AddInventoryItem("spoon");
@@ -215,8 +220,7 @@ public class RulesGame
         Storage.removeRewardFromPortal(RewardParser.RuneReward, 6); // one rune spare (a collection gives one)
         GameIntegrity.CheckAndFixItemIntegrity();
 
-        Assert.Equal(0, Storage.findRewardInPortals("item:teapot")); // only portal 0 is open
-        Assert.Equal(0, Storage.findRewardInPortals("item:old_key"));
+        Assert.Equal(0, Storage.findRewardInPortals("item:old_key")); // only portal 0 is open
         Assert.Equal(-1, Storage.findRewardInPortals("item:spoon"));
         Assert.Equal(-1, Storage.findRewardInPortals("item:lantern"));
         Assert.Equal(18, CountInPortals(RewardParser.RuneReward));

@@ -30,7 +30,6 @@ static partial class Scenes
         // HUD: bonus bar with its four prizes, pause and settings.
         var bonus = Area("BonusBar", canvas, 0, 1800 - 960, 600, 60).AddComponent<Bonus>();
         bonus.bar = Add<Image>("bar", bonus.transform);
-        bonus.bar.type = Image.Type.Filled;
         bonus.bar.fillAmount = 0;
         bonus.prizes = new GameObject[4];
         for (int i = 0; i < 4; i++)

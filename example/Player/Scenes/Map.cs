@@ -105,7 +105,6 @@ static partial class Scenes
         var collectionScreen = Add<CollectionScreen>("Content", collectionPanel.transform);
         var content = (RectTransform)collectionScreen.transform;
         content.sizeDelta = new Vector2(Screen.width, Screen.height - 300);
-        collectionPanel.GetComponent<ScrollRect>().content = content;
         collectionPanel.GetComponent<ScrollViewEx>().scrollRect = collectionPanel.GetComponent<ScrollRect>();
         collectionPanel.GetComponent<ScrollViewEx>().contentPanel = content;
         var reward = MapRewardPrefab();

@@ -113,6 +113,7 @@ public class MoreMapJobsTests
         Assert.Contains("OpenURL: market://details?id=com.gamestudio.uhog.hidden.objects.mysticlands", screen);
         screen = p.Run("click SettingsButton\nwait 1\nclick ResetButton\nwait 3\nshow");
         Assert.Contains("missionTitle: Welcome to Eldalia", screen);
+        Assert.Contains("total_missing_items=0", screen); // the portals are filled again
         Assert.Equal(0, Play.Get<int>(p, "Coins"));
     }
 
