@@ -27,4 +27,26 @@ public class UpdateTests
             Assert.Equal(2, again.GetStatic("Storage", "setCount"));
         }
     }
+
+    [Fact]
+    public void AMissingDataFileAsksForARestartAndTheNextStartDownloadsTheUpdatesAgain()
+    {
+        var data = Play.Welcomed(("updateVersion", 1), ("unlockedLands", 1), ("currentLand", 1), ("unlockedScenes", "0,19"));
+        Play.AddUpdate1(data);
+        var file = Path.Combine(data, "land1", "bg5.jpg");
+        File.Delete(file);
+        using (var broken = new PlayerSession("map", data))
+        {
+            var screen = broken.Run(Play.D + "\nclick map/portal(Clone) 6\nwait 1\nclick startButton\nwait 2\nshow");
+            Assert.Contains("RestartHandler/text: Some game data is missing. Restart to download it again.", screen);
+            broken.Run("click RestartButton");
+            Assert.True((bool)broken.GetStatic("UnityEngine.Host", "quitRequested"));
+        }
+        using var again = new PlayerSession("update", data);
+        again.Run("wait 0.1\nclick NextButton\nwait 1");
+        Assert.True(File.Exists(file));
+        var level = again.Run("click map/portal(Clone) 6\nwait 1\nclick startButton\nwait 2\nshow");
+        Assert.Contains("== scene game", level);
+        Assert.DoesNotContain("Missing file", level);
+    }
 }

@@ -37,7 +37,7 @@ static partial class Scenes
         atlas.items = ItemIds().Select(id => Blank(id)).ToArray();
         atlas.looseItems = new Sprite[0];
         atlas.miniItems = new Sprite[0];
-        foreach (var popup in new[] { typeof(ItemDetail), typeof(SettingsScreen), typeof(TutorialPopup), typeof(TutorialPopupSmall) })
+        foreach (var popup in new[] { typeof(ItemDetail), typeof(SettingsScreen), typeof(TutorialPopup), typeof(TutorialPopupSmall), typeof(RestartHandler) })
         {
             var go = Obj(popup.Name, global.transform, popup, typeof(PopupEffect));
             ((RectTransform)go.transform).sizeDelta = rt.sizeDelta;
@@ -65,6 +65,11 @@ static partial class Scenes
             Add<TextMeshProUGUI>("Label", button.transform).raycastTarget = false;
             Set(detail, name, button.GetComponent<UnityEngine.UI.Button>());
         }
+        // The restart popup for missing data, inactive until shown.
+        var restart = global.GetComponentInChildren<RestartHandler>(true);
+        Add<TextMeshProUGUI>("text", restart.transform).text = "Some game data is missing. Restart to download it again.";
+        Add<TextMeshProUGUI>("Label", Button("RestartButton", restart.transform, restart, "onRestart").transform).text = "Restart";
+        restart.gameObject.SetActive(false);
         return canvas.transform;
     }
 

@@ -16,6 +16,7 @@ public class GlobalUICanvas : MonoBehaviour
     public SettingsScreen settingsScreen;
     public TutorialPopup tutorialPopup;
     public TutorialPopupSmall tutorialPopupSmall;
+    public RestartHandler restartHandler;
 
     private List<string> _openPanels = new List<string>();
 
@@ -26,6 +27,7 @@ public class GlobalUICanvas : MonoBehaviour
         settingsScreen.Init();
         tutorialPopup.Init();
         tutorialPopupSmall.Init();
+        restartHandler.Init();
     }
 
     public void PanelIsOpen(string a_panel)

@@ -39,7 +39,11 @@ public static class SoundController
         Sound sound = getSound(a_name);
         if (!sound.clipLoaded)
         {
-            sound.clip = StreamingAssetLoader.Inst().LoadAudio_Sync("sounds/" + a_name);
+            // A sound without its file stays silent; the restart popup is for the data the game needs.
+            if (StreamingAssetLoader.Inst().doesFileExist("sounds/" + a_name + ".mp3"))
+            {
+                sound.clip = StreamingAssetLoader.Inst().LoadAudio_Sync("sounds/" + a_name);
+            }
             sound.clipLoaded = true;
         }
 

@@ -101,6 +101,11 @@ public class StreamingAssetLoader
         if (a_logMissing)
         {
             Debug.LogWarning("Missing file: " + a_fileName);
+            // Data the game needs is gone: the restart popup has the next start download the updates again.
+            if (RestartHandler.Inst != null)
+            {
+                RestartHandler.Inst.Show();
+            }
         }
         return null;
     }
