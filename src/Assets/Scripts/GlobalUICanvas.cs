@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/**
- * The canvas that every scene has. Keeps which panels are open and starts the popups that live on it.
- */
+// The canvas that every scene has: which panels are open, and the popups that live on it.
 public class GlobalUICanvas : MonoBehaviour
 {
     public static GlobalUICanvas Inst;

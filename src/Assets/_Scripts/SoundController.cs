@@ -32,11 +32,7 @@ public static class SoundController
         Sound sound = getSound(a_name);
         if (!sound.clipLoaded)
         {
-            // A sound without its file stays silent; the restart popup is for the data the game needs.
-            if (StreamingAssetLoader.Inst().doesFileExist("sounds/" + a_name + ".mp3"))
-            {
-                sound.clip = StreamingAssetLoader.Inst().LoadAudio_Sync("sounds/" + a_name);
-            }
+            sound.clip = StreamingAssetLoader.Inst().LoadAudio_Sync("sounds/" + a_name);
             sound.clipLoaded = true;
         }
 

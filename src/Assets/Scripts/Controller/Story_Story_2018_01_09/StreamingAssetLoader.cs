@@ -1,11 +1,7 @@
 using System.IO;
 using UnityEngine;
 
-/**
- * Loads the game's data files by path without extension.
- * Files downloaded by updates (under Application.persistentDataPath) come before
- * the ones shipped in StreamingAssets; a_fromStreamingAssets reads the shipped ones only.
- */
+// Files downloaded by updates come before the shipped ones; a_fromStreamingAssets reads the shipped ones only.
 public class StreamingAssetLoader
 {
     private static StreamingAssetLoader _inst;
