@@ -89,6 +89,7 @@ public class Player
         var screen = ScreenPosition(go);
         if (button != null)
         {
+            if (!button.enabled) { Debug.output.WriteLine(name + " is not enabled"); return; }
             EventSystem.current?.SetSelectedGameObject(go);
             button.onClick.Invoke();
             Input.SetTouch(screen, TouchPhase.Ended); // the tap that clicked it, as the scripts see it in that frame

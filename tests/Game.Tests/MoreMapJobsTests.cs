@@ -77,7 +77,9 @@ public class MoreMapJobsTests
         var data = Play.Welcomed(("playerinventory", "crown\nscepter\nsignet\namulet"), ("unlockedScenes", "10"), ("coins", 500));
         Play.AddUpdate1(data);
         using var p = new PlayerSession("map", data);
-        var screen = p.Run(Play.D + "\nwait 2\nclick gem\nwait 1\nshow");
+        Assert.Contains("EnterLandButton is not enabled", p.Run(Play.D + "\nwait 2\nclick EnterLandButton\nwait 1"));
+        Assert.Equal(0, Play.Get<int>(p, "CurrentLand"));
+        var screen = p.Run("click gem\nwait 1\nshow");
         Assert.Contains("sprite map/path_1/portal(Clone): portal_grey", screen);
         Assert.Contains("TutorialPopupSmall/text: Find this land's gem to open the next land.", screen);
         screen = p.Run("click CollectionButton\nwait 1\nclick TutorialPopup/close\nclick tiara\nwait 1\nclick ItemDetail/buy\nwait 5\nclick CloseButton\nwait 2\nshow");
