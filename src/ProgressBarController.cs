@@ -86,7 +86,7 @@ public class ProgressBarController : MonoBehaviour
             
         }
 
-        int stars = Storage.getStarsForPortal(a_portalID, -1);
+        int stars = Storage.getStarsForPortal(a_portalID, a_land);
 
         for (int jj = 0; jj < 3; jj++)
         {

@@ -58,6 +58,7 @@ public class RewardParser : MonoBehaviour
             case TYPE_ITEM:
                 if (item == null) {
                     Debug.Log (a_reward + " " + value);
+                    return string.Empty;
                 }
                 return item.name;
 

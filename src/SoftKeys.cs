@@ -15,9 +15,11 @@ public class SoftKeys : MonoBehaviour
         
     public static void MoveTaskToBack ()
     {
-        AndroidJavaClass jcUnity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject activity = jcUnity.GetStatic<AndroidJavaObject>("currentActivity");
-        activity.Call<bool>("moveTaskToBack", true);
+        using (AndroidJavaClass jcUnity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = jcUnity.GetStatic<AndroidJavaObject>("currentActivity"))
+        {
+            activity.Call<bool>("moveTaskToBack", true);
+        }
     }
 
 

@@ -52,14 +52,14 @@ public class Player
         switch (words[0])
         {
             case "click": Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1); break;
-            case "touch": Touch(new Vector2(float.Parse(words[1]), float.Parse(words[2]))); break;
-            case "drag": Fingers((new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4])))); break;
+            case "touch": Touch(new Vector2(Number(words[1]), Number(words[2]))); break;
+            case "drag": Fingers((new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])))); break;
             case "pinch":
-                float x = float.Parse(words[1]), y = float.Parse(words[2]), from = float.Parse(words[3]) / 2, to = float.Parse(words[4]) / 2;
+                float x = Number(words[1]), y = Number(words[2]), from = Number(words[3]) / 2, to = Number(words[4]) / 2;
                 Fingers((new Vector2(x - from, y), new Vector2(x - to, y)), (new Vector2(x + from, y), new Vector2(x + to, y)));
                 break;
             case "key": if (words[1] == "escape") { Input.SetKeyDown(KeyCode.Escape); Step(1); } break;
-            case "wait": Step(Mathf.Max(1, Mathf.RoundToInt(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) / FrameTime))); break;
+            case "wait": Step(Mathf.Max(1, Mathf.RoundToInt(Number(words[1]) / FrameTime))); break;
             case "show": Debug.output.Write(Show()); break;
             case "quit": Application.Quit(); break;
             default: Debug.output.WriteLine("unknown command: " + words[0]); break;
@@ -67,6 +67,8 @@ public class Player
     }
 
     public void Quit() => Host.Shutdown();
+
+    static float Number(string word) => float.Parse(word, System.Globalization.CultureInfo.InvariantCulture);
 
     static void Step(int frames)
     {

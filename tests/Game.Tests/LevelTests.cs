@@ -60,5 +60,9 @@ public class LevelTests
         Assert.DoesNotContain("ItemDetail/find", screen);
         Assert.DoesNotContain("type=water", screen);
         Assert.DoesNotContain("ItemDetail/title", player.Run("click ItemDetail/close\nwait 1\nshow"));
+        player.SetStatic("FGLEnhance", "StandInRewardedAdReady", true); // too few coins, but an ad buys it
+        screen = player.Run("click ring_water\nwait 1\nclick ItemDetail/ad\nwait 2\nshow");
+        Assert.Contains("Track: buy_item from=details, land=0, type=ring, item=ring_water", screen);
+        Assert.DoesNotContain("Exception", screen);
     }
 }

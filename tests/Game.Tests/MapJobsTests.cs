@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -39,6 +40,8 @@ public class MapJobsTests
     public void Job3_DailyRewardIsCollectedOncePerDayAndTheStreakGrowsOnTheNextDay()
     {
         var data = Play.Welcomed();
+        using (var closed = new PlayerSession("map", data)) // closed without collecting: the reward waits
+            Assert.Contains("DailyReward/Content/Day1/Reward/label: 50 Coins", closed.Run("wait 1.5\nshow"));
         using (var day1 = new PlayerSession("map", data))
         {
             var screen = day1.Run("wait 1.5\nshow");
@@ -59,7 +62,9 @@ public class MapJobsTests
     public void Job4_PortalsOpenTheLevelStartScreenThatSpendsEnergyWhileLockedAndEmptyPortalsSayWhy()
     {
         var data = Play.Welcomed(("unlockedScenes", "2"));
-        PlayerSession.SetPrefs(data, ("portalrewards0", Play.MovedRewards(data, 1, 2)));
+        // an update's catalogue has no Ring of Earth, which portal 1 still holds
+        File.WriteAllLines(Path.Combine(data, "ItemsAndCollections.xml"), File.ReadLines(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "ItemsAndCollections.xml")).Where(line => !line.Contains("\"ring_earth\"")));
+        PlayerSession.SetPrefs(data, ("portalrewards0", "item:ring_earth*" + Play.MovedRewards(data, 1, 2)));
         using var player = new PlayerSession("map", data);
         var screen = player.Run(Play.D + "\nclick map/portal(Clone) 4\nwait 0.5\nshow");
         Assert.Contains("TutorialPopupSmall/text: This portal is locked. Find a rune stone to open it.", screen);
@@ -68,6 +73,7 @@ public class MapJobsTests
         Assert.Contains("portal_is_empty: This portal is empty, but you can still play it for coins.", screen);
         Assert.Contains("button Canvas/LevelStartScreen/playAnywayButton", screen);
         screen = player.Run("click backButton\nwait 1\nclick map/portal(Clone) 1\nwait 1\nshow");
+        Assert.DoesNotContain("Exception", screen);
         Assert.Contains("LevelStartScreen/header: Portal 1", screen);
         Assert.Contains("Reward(Clone)/label: Rune Stone", screen);
         Assert.Contains("Reward(Clone)/label: Teapot", screen);
@@ -98,13 +104,17 @@ public class MapJobsTests
     public void Job8_AWonLevelGivesAPortalRewardOnTheSlotScreenAndAnAdRollsAgain()
     {
         // Portal 1 holds a rune (never the first win's reward) and six rewards of 25 coins (no consolation coins are added to six); its own rewards wait in portal 2.
-        var data = Play.Welcomed();
+        var data = Play.Welcomed(("unlockedScenes", "19"));
         PlayerSession.SetPrefs(data, ("portalrewards0", Play.MovedRewards(data, 0, 1, "item:rune_stone" + string.Concat(Enumerable.Repeat("*coins:25", 6)))));
         using var player = new PlayerSession("map", data);
         player.SetStatic("FGLEnhance", "StandInRewardedAdReady", true);
-        var screen = player.Run(Play.D + "\nclick map/portal(Clone) 1\nwait 1\nclick startButton\nwait 2\nclick close\n"
-            + string.Concat(new[] { "lamp", "key", "book", "cup", "hat" }.Select(item => "click Scene/" + item + "\nwait 1\nclick TutorialPopup/close\n"))
-            + "wait 5\nclick next\nwait 1\nclick TutorialPopup/close\nwait 6\nshow");
+        player.Run(Play.D + "\nclick map/portal(Clone) 1\nwait 1\nclick startButton\nwait 2\nclick close\n"
+            + string.Concat(new[] { "lamp", "key", "book", "cup", "hat" }.Select(item => "click Scene/" + item + "\nwait 1\nclick TutorialPopup/close\n")) + "wait 5");
+        var random = new Random(1);
+        player.SetStatic("UnityEngine.Random", "rng", random);
+        player.Run("click next\nwait 0.1"); // back on the map, each portal rolls for gold on the one random sequence
+        Assert.Same(random, player.GetStatic("UnityEngine.Random", "rng"));
+        var screen = player.Run("wait 1\nclick TutorialPopup/close\nwait 6\nshow");
         Assert.Contains("RewardScreen/caption: Level complete!", screen);
         Assert.Contains("RewardScreen/Slots/Reward/label: 25 Coins", screen);
         var coins = (int)player.GetStatic("Storage", "Coins");
@@ -112,8 +122,9 @@ public class MapJobsTests
         Assert.Contains("Track: watched_rewarded_ad from=reward_screen", screen);
         Assert.Contains("RewardScreen/Slots/Reward/label: 25 Coins", screen);
         Assert.DoesNotContain("button Canvas/RewardScreen/BonusButton", screen);
-        player.Run("click CloseButton\nwait 3");
+        screen = player.Run("click CloseButton\nwait 3\nshow");
         Assert.Equal(coins + 50, player.GetStatic("Storage", "Coins"));
+        Assert.InRange(Play.Count(screen, "MapGold(Clone)/gold: gold"), 1, Storage.sceneCount - 1); // each portal rolls for gold of its own
     }
 
     [Fact]

@@ -37,6 +37,9 @@ public class MoreMapJobsTests
         Assert.Contains("TreasureChest/Description: Tap to open the chest", screen);
         var rewards = Regex.Matches(screen, @"TreasureChest/Reward\d: (\w+)").Select(m => m.Groups[1].Value).ToArray();
         Assert.Equal(3, rewards.Length);
+        dynamic chest = ((dynamic)p.GetStatic("SceneController", "Inst")).TreasureChestPopup.transform;
+        string Closed() => "" + chest.Find("ChestLid").localEulerAngles + chest.Find("Lock").localPosition + chest.Find("Reward1").localPosition + chest.Find("Reward1").localScale;
+        var closed = Closed();
         int coins = Play.Get<int>(p, "Coins");
         screen = p.Run("touch 540 960\nwait 3\ntouch 540 960\nwait 2\nshow");
         foreach (var reward in rewards)
@@ -49,6 +52,9 @@ public class MoreMapJobsTests
         Assert.DoesNotContain("image: daily_quest", screen);
         Assert.DoesNotContain("Exception", p.GetStatic("UnityEngine.Debug", "output").ToString());
         Assert.Equal(coins, Play.Get<int>(p, "Coins"));
+        p.CallStatic("SceneController", "ProcessReward", null, "item:treasure_chest"); // another chest is closed again
+        p.Run("wait 1");
+        Assert.Equal(closed, Closed());
         Assert.Contains("LevelStartScreen/header: Portal 1", p.Run("click map/portal(Clone) 1\nwait 1\nshow")); // the map answers again
     }
 
@@ -63,11 +69,11 @@ public class MoreMapJobsTests
     [Fact]
     public void TheCoinGlobeFillsWithTimeAndEmptiesIntoTheCoins()
     {
-        using var p = new PlayerSession("map", Play.Welcomed(("unlockedScenes", "10"), ("coinGlobeStart", Play.MinutesAgo(30))));
-        Assert.Contains("CoinGlobe/CoinCounter: 30 / 100", p.Run(Play.D + "\nclick CoinGlobeButton\nwait 1\nshow"));
+        using var p = new PlayerSession("map", Play.Welcomed(("unlockedScenes", "10"), ("scenePlays", "10"), ("coinGlobeStart", Play.MinutesAgo(30))));
+        Assert.Contains("CoinGlobe/CoinCounter: 30 / 101", p.Run(Play.D + "\nclick CoinGlobeButton\nwait 1\nshow")); // a star in portal 0-0 holds a coin more
         var screen = p.Run("click CoinGlobe/CollectButton\nwait 5\nshow");
         Assert.Contains("Track: coinglobe_emptied coins=30", screen);
-        Assert.Contains("CoinGlobe/CoinCounter: 0 / 100", screen);
+        Assert.Contains("CoinGlobe/CoinCounter: 0 / 101", screen);
         Assert.Equal(180, Play.Get<int>(p, "Coins"));
     }
 

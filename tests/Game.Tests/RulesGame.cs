@@ -42,6 +42,14 @@ public class RulesGame
         Storage.Energy -= 20;
         Host.Step(Storage.ENERGY_REFRESH_INTERVAL + 0.1f);
         Assert.Equal(Storage.MaxEnergy - 20, Storage.Energy);
+
+        // an energy potion that ran out while the game was closed still gives its energy up to then
+        PlayerPrefs.SetInt("energy", 0);
+        PlayerPrefs.SetString("lastEnergyUpdate", DateTime.Now.AddMinutes(-10).AddSeconds(-10).ToBinary().ToString());
+        PlayerPrefsX.SetStringArray("activepotions", new[] { Stored(new Potion("potion_energy", DateTime.Now.AddMinutes(-5))) });
+        Storage.ForceInit();
+        Assert.Equal(10 + 5 * Storage.POTION_ENERGY_PER_UPDATE, Storage.Energy);
+        Assert.Empty(Storage.ActivePotions);
     }
 
     [Fact]
@@ -184,9 +192,7 @@ public class RulesGame
             var flags = BindingFlags.Instance | BindingFlags.NonPublic;
             typeof(DailyRewardScreen).GetField("_rewards", flags).SetValue(screen, Translations.translate("daily_rewards").Split(','));
             typeof(DailyRewardScreen).GetMethod("calculateReward", flags).Invoke(screen, null);
-            Assert.Equal(DateTime.Now.Date, PlayerPrefsX.GetDate("LastPlayDate", DateTime.MinValue));
             int day = (int)typeof(DailyRewardScreen).GetField("_currentDay", flags).GetValue(screen);
-            Assert.Equal(day, PlayerPrefs.GetInt("StreakDays"));
             return (day, (bool)typeof(DailyRewardScreen).GetField("_hasRewardToday", flags).GetValue(screen));
         }
         finally { UnityEngine.Object.Destroy(go); }

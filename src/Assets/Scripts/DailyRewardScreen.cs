@@ -15,6 +15,7 @@ public class DailyRewardScreen : MonoBehaviour
     private string[] _rewards;
     private int _currentDay;
     private bool _hasRewardToday;
+    private DateTime _today;
     private List<GameObject> _days = new List<GameObject>();
     private float _spaceBetweenItems = 180;
 
@@ -135,9 +136,7 @@ public class DailyRewardScreen : MonoBehaviour
             _hasRewardToday = true;
             streakDays = 1;
         }
-        lastPlayDate = d;
-        PlayerPrefsX.SetDate("LastPlayDate", lastPlayDate);
-        PlayerPrefs.SetInt("StreakDays", streakDays);
+        _today = d;
         _currentDay = streakDays;
     }
 
@@ -148,6 +147,8 @@ public class DailyRewardScreen : MonoBehaviour
         });
         _rewardImage.transform.SetParent(gameObject.transform.parent);
         SceneController.ProcessReward(_rewardImage, _reward);
+        PlayerPrefsX.SetDate("LastPlayDate", _today);
+        PlayerPrefs.SetInt("StreakDays", _currentDay);
         GlobalUICanvas.Inst.PanelIsClosed("dailyreward");
     }
 

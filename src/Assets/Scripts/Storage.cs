@@ -208,7 +208,7 @@ public static class Storage{
 				if(potion.hasExpired()) {
 					removeActivePotion(potion);
 				}
-				else if(potion.type == PotionType.energy)
+				if(potion.type == PotionType.energy && potion.expirationDate > _lastEnergyUpdate)
 				{
 					DateTime potion_time_to_use = DateTime.Now;
 					if(potion_time_to_use > potion.expirationDate) potion_time_to_use = potion.expirationDate;
@@ -407,7 +407,7 @@ public static class Storage{
 	{
 		get{
 			int result = 0;
-			for(int l = 0; l < UnlockedLands; ++l)
+			for(int l = 0; l <= UnlockedLands; ++l)
 			{
 				for(int p = 0; p < sceneCount; ++p)
 				{
@@ -637,7 +637,7 @@ public static class Storage{
 		checkUnlockedScenesArray(a_land);
 
         for (int a = 0; a < 50; a++) {
-            var i_index = UnityEngine.Random.Range(0, _unlockedScenes[a_land]);
+            var i_index = UnityEngine.Random.Range(0, _unlockedScenes[a_land] + 1);
             if (addPortalItem(item, i_index, false, a_land)) {
                 Log(item + ": " + i_index);
                 return;
@@ -996,7 +996,7 @@ public static class Storage{
 			{
 				if(potion.type == PotionType.energy)
 				{
-					int energy_time_remaining = (int)(potion.TimeRemaining.TotalSeconds / 60) * Storage.POTION_ENERGY_PER_UPDATE;
+					int energy_time_remaining = (int)(potion.TimeRemaining.TotalSeconds / 60) * 10;
 					if(energy_time_remaining >= energyRemaining)
 					{
 						ts = TimeSpan.FromSeconds(energyRemaining * 6 + plusMinutes);

@@ -114,7 +114,7 @@ public class MissionPopup : MonoBehaviour
         string question_map_offset_setting = Translations.translate("land_" + Storage.CurrentLand + "_quest_map_pos");
         if (question_map_offset_setting != string.Empty)
         {
-            offset = float.Parse(question_map_offset_setting);
+            offset = float.Parse(question_map_offset_setting, System.Globalization.CultureInfo.InvariantCulture);
         }
         _background.transform.localPosition = new Vector3(0, offset, 0);
         _background.SetActive(true);
@@ -150,6 +150,7 @@ public class MissionPopup : MonoBehaviour
         if (step.isEmpty)
         {
             onClose();
+            return;
         }
 
         missionTitle.text = _mission.Title;

@@ -127,6 +127,7 @@ public class PanAndZoom : MonoBehaviour {
             return;
         }
         transform.DOScale(initialScale, 0.5f).OnComplete(() => {
+            _scale = initialScale;
             a_callback?.Invoke();
         });
         transform.DOMoveX(initialPos.x, 0.5f);

@@ -317,7 +317,7 @@ public class MapController : MonoBehaviour
                     mapColorChangeEffects[s].enabled     = true;
                     int key = s;
                     DOTween.To(() => mapColorChangeEffects[key]._Saturation, (x) => mapColorChangeEffects[key]._Saturation = x, 1,
-                        8);
+                        8).OnComplete(() => mapColorChangeEffects[key].enabled = false);
                 }
             }
         }

@@ -156,7 +156,7 @@ public class ShopController : MonoBehaviour {
 			} else {
 				shopRectTrans.DOLocalMoveY(_closeY, 0.5f).SetEase(Ease.InOutExpo);
 				DOVirtual.DelayedCall(0.5f, delegate {
-					gameObject.SetActive(false);
+					if(!isPanelOpen) gameObject.SetActive(false);
 				});
 			}
 			GlobalUICanvas.Inst.PanelIsClosed("shop");
@@ -164,6 +164,7 @@ public class ShopController : MonoBehaviour {
 		} else {
 			gameObject.SetActive(true);
 			shop.Reload();
+			shopRectTrans.DOKill();
 			shopRectTrans.DOLocalMoveY(_openY, 0.5f).SetEase(Ease.InOutExpo);
 			GlobalUICanvas.Inst.PanelIsOpen("shop");
 			GlobalUICanvas.onPanelOpened += GlobalUICanvas_onPanelOpened;

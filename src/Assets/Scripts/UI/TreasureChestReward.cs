@@ -23,6 +23,15 @@ public class TreasureChestReward : MonoBehaviour {
 	State _state;
 
 	List<string> _rewards = new List<string>();
+	Transform[] _parts;
+	Vector3[][] _closedParts;
+	float _lightIntensity;
+
+	void Awake(){
+		_parts = new Transform[] { Chest.transform, ChestLid.transform, Lock.transform, Reward1.transform, Reward2.transform, Reward3.transform };
+		_closedParts = System.Array.ConvertAll(_parts, p => new Vector3[] { p.localPosition, p.localEulerAngles, p.localScale });
+		_lightIntensity = ChestLight.intensity;
+	}
 
 	void OnEnable(){
 		_state = State.BeforeOpen;
@@ -134,5 +143,14 @@ public class TreasureChestReward : MonoBehaviour {
 		GlobalUICanvas.Inst.PanelIsClosed("treasurechest");
 		SoundController.changeVolume("music", SettingsScreen.StoredMusicVolume, 2f);
 		blockUI(false);
+		for(int p = 0; p < _parts.Length; p++) {
+			_parts[p].DOKill();
+			_parts[p].localPosition = _closedParts[p][0];
+			_parts[p].localEulerAngles = _closedParts[p][1];
+			_parts[p].localScale = _closedParts[p][2];
+		}
+		Lock.isKinematic = true;
+		ChestLight.DOKill();
+		ChestLight.intensity = _lightIntensity;
 	}
 }

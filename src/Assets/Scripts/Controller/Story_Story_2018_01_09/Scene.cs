@@ -85,7 +85,7 @@ public class Scene : MonoBehaviour
 
 	    for (int i = 0; i < _itemsToSearch; i++)
 	    {
-			    int item = UnityEngine.Random.Range(0, (int) ((allItems.Count - 1) * _difficulty));
+			    int item = UnityEngine.Random.Range(0, (int) (allItems.Count * _difficulty));
 		    searchItems.Add(allItems[item]);
 		    allItems.RemoveAt(item);
 	    }
@@ -94,7 +94,7 @@ public class Scene : MonoBehaviour
 
 	    for (int i = 0; i < extraItemss; i++)
 	    {
-		    int item = UnityEngine.Random.Range(0, allItems.Count - 1);
+		    int item = UnityEngine.Random.Range(0, allItems.Count);
 		    extraItems.Add(allItems[item]);
 		    allItems.RemoveAt(item);
 	    }

@@ -7,6 +7,7 @@ public class Tornado : MonoBehaviour {
 
     List<GameObject> _items = new List<GameObject>();
     List<FlyingItem> _flyingItems = new List<FlyingItem>();
+    bool _completed = false;
 
     private void Start()
     {
@@ -31,6 +32,8 @@ public class Tornado : MonoBehaviour {
 
     void onComplete()
     {
+        if (_completed) return;
+        _completed = true;
         foreach (FlyingItem f in _flyingItems)
         {
             Destroy(f.item);

@@ -10,6 +10,7 @@ public class MapGold : MonoBehaviour
     public TextMeshPro Value2;
     private float rotZSpeed;
     private float rotYSpeed;
+    private bool _collected;
 
     // Use this for initialization
     void Start()
@@ -43,10 +44,11 @@ public class MapGold : MonoBehaviour
 
     void OnMouseDown()
     {
-        if (MapPanAndZoom.locked)
+        if (MapPanAndZoom.locked || _collected)
         {
             return;
         }
+        _collected = true;
 
         gold.transform.DOMoveY(transform.position.y + 10, 0.3f).SetEase(Ease.InCirc).OnComplete(() =>
         {

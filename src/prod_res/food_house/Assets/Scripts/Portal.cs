@@ -144,7 +144,6 @@ public class Portal : MonoBehaviour
 
 		if(a_force || HiddenObjectGame.lastGameWasWon)
 		{
-			UnityEngine.Random.InitState(DateTime.Now.Millisecond);
 			float threshold = 0.25f;
 			if(Storage.hasPotionOfType (PotionType.coins))
 			{

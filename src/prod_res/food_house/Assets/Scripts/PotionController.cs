@@ -60,6 +60,10 @@ public class PotionController : MonoBehaviour
 		this.Potion = a_potion;
 		Image.sprite = ItemsInAtlas.Inst.getItemSprite(this.Potion.id, false);
 		refresh();
+		if (_refresh != null)
+		{
+			_refresh.Kill();
+		}
 		_refresh = DOVirtual.DelayedCall(1, refresh).SetLoops(-1);
 	}
 

@@ -190,7 +190,7 @@ public class TopBar : MonoBehaviour {
 	internal void addEnergy (int a_amount, GameObject a_imageObject = null) {
 		Storage.Energy += a_amount;
 		if(SceneController.isTestRun) {
-			coin_value.text = string.Empty + Storage.Energy;
+			energy_value.text = string.Empty + Storage.Energy;
 		}else if(a_imageObject == null) {
 			matchDisplayedEnergy();
 		} else {

@@ -241,13 +241,16 @@ public class ItemDetail : MonoBehaviour
 			Track.Event(name, param);
 
 			TopBar.itemsBought++;
-			TopBar.Inst.LogCollectionData();
+			if(TopBar.Inst != null)
+			{
+				TopBar.Inst.LogCollectionData();
+			}
 
 			if(_return_to_mission != null)
 			{
 				MissionPopup.Inst.show(_return_to_mission);
 			}
-			else if(_returnToCollectionscreen == true && TopBar.Inst.isPanelOpen == false)
+			else if(_returnToCollectionscreen == true && TopBar.Inst != null && TopBar.Inst.isPanelOpen == false)
 			{
 				DOVirtual.DelayedCall(2, () =>
 				{
