@@ -52,10 +52,10 @@ public class MoreMapJobsTests
         Assert.DoesNotContain("image: daily_quest", screen);
         Assert.DoesNotContain("Exception", p.GetStatic("UnityEngine.Debug", "output").ToString());
         Assert.Equal(coins, Play.Get<int>(p, "Coins"));
+        Assert.Contains("LevelStartScreen/header: Portal 1", p.Run("click map/portal(Clone) 1\nwait 1\nshow")); // the map answers again
         p.CallStatic("SceneController", "ProcessReward", null, "item:treasure_chest"); // another chest is closed again
         p.Run("wait 1");
         Assert.Equal(closed, Closed());
-        Assert.Contains("LevelStartScreen/header: Portal 1", p.Run("click map/portal(Clone) 1\nwait 1\nshow")); // the map answers again
     }
 
     [Fact]
