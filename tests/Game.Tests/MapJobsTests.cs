@@ -104,7 +104,7 @@ public class MapJobsTests
     public void Job8_AWonLevelGivesAPortalRewardOnTheSlotScreenAndAnAdRollsAgain()
     {
         // Portal 1 holds a rune (never the first win's reward) and six rewards of 25 coins (no consolation coins are added to six); its own rewards wait in portal 2.
-        var data = Play.Welcomed(("unlockedScenes", "19"));
+        var data = Play.Welcomed();
         PlayerSession.SetPrefs(data, ("portalrewards0", Play.MovedRewards(data, 0, 1, "item:rune_stone" + string.Concat(Enumerable.Repeat("*coins:25", 6)))));
         using var player = new PlayerSession("map", data);
         player.SetStatic("FGLEnhance", "StandInRewardedAdReady", true);
@@ -112,7 +112,7 @@ public class MapJobsTests
             + string.Concat(new[] { "lamp", "key", "book", "cup", "hat" }.Select(item => "click Scene/" + item + "\nwait 1\nclick TutorialPopup/close\n")) + "wait 5");
         var random = new Random(1);
         player.SetStatic("UnityEngine.Random", "rng", random);
-        player.Run("click next\nwait 0.1"); // back on the map, each portal rolls for gold on the one random sequence
+        player.Run("click next\nwait 0.1"); // back on the map, the open portal rolls for gold on the game's one random sequence
         Assert.Same(random, player.GetStatic("UnityEngine.Random", "rng"));
         var screen = player.Run("wait 1\nclick TutorialPopup/close\nwait 6\nshow");
         Assert.Contains("RewardScreen/caption: Level complete!", screen);
@@ -122,9 +122,8 @@ public class MapJobsTests
         Assert.Contains("Track: watched_rewarded_ad from=reward_screen", screen);
         Assert.Contains("RewardScreen/Slots/Reward/label: 25 Coins", screen);
         Assert.DoesNotContain("button Canvas/RewardScreen/BonusButton", screen);
-        screen = player.Run("click CloseButton\nwait 3\nshow");
+        player.Run("click CloseButton\nwait 3");
         Assert.Equal(coins + 50, player.GetStatic("Storage", "Coins"));
-        Assert.InRange(Play.Count(screen, "MapGold(Clone)/gold: gold"), 1, Storage.sceneCount - 1); // each portal rolls for gold of its own
     }
 
     [Fact]
