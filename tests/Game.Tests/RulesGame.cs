@@ -238,12 +238,12 @@ public class RulesGame
         Storage.removeRewardFromPortal(RewardParser.RuneReward, 8);
         GameIntegrity.CheckAndFixItemIntegrity();
         Assert.Equal(16, CountInPortals(RewardParser.RuneReward));
-        Func<int> openRunes = () => Storage.getPortalRewards(0).Concat(Storage.getPortalRewards(1)).Count(r => r == RewardParser.RuneReward);
+        Func<int> openRunes = () => Enumerable.Range(0, 3).Sum(p => Storage.getPortalRewards(p).Count(r => r == RewardParser.RuneReward));
         int inOpen = openRunes();
         Storage.removeRewardFromPortal(RewardParser.RuneReward, 9);
         GameIntegrity.CheckAndFixItemIntegrity();
         Assert.Equal(16, CountInPortals(RewardParser.RuneReward));
-        Assert.Equal(inOpen + 1, openRunes());                     // put back below the highest open portal
+        Assert.Equal(inOpen + 1, openRunes());                     // put back in an open portal, the highest too
         Assert.Equal(-1, Storage.findRewardInPortals("item:old_key"));
     }
 
