@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 6, 7 and 20 in the hidden-object level, started as the map starts it (portal 0-0 of a new player).
+// The hidden-object level, started as the map starts it (portal 0-0 of a new player).
 public class LevelTests
 {
     // The ids that the search panel lists.

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 
-// What the map's job tests play again and again, and the saved values they read or set.
+// What the map's tests play again and again, and the saved values they read or set.
 static class Play
 {
     // The first session on fresh data, through the welcome mission (its reward: 100 coins).
@@ -39,7 +39,7 @@ static class Play
 
     public static string MinutesAgo(int minutes) => DateTime.Now.AddMinutes(-minutes).ToBinary().ToString();
 
-    // Update 1's content in the data folder, as the update job leaves it.
+    // Update 1's content in the data folder, as the update leaves it.
     public static void AddUpdate1(string data)
     {
         var root = AppContext.BaseDirectory;

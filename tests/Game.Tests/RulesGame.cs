@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Rule tests of the rules the jobs rest on, in the default load context.
+// Rule tests of the rules the game rests on, in the default load context.
 public class RulesGame
 {
     static string Stored(Potion p) => p.getStorageString();

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Job 1: content update at start, through the update server's replacement (.ci/run starts it and sets http_proxy).
+// Content update at start, through the update server's replacement (.ci/run starts it and sets http_proxy).
 public class UpdateTests
 {
     [Fact]

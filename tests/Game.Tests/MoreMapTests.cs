@@ -5,8 +5,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 12 to 21 of DESIGN.md, played from the map as a player plays them.
-public class MoreMapJobsTests
+// The map's other screens and services, played from the map as a player plays them.
+public class MoreMapTests
 {
     [Fact]
     public void AMissionTakesItsItemAndGivesItsReward()

@@ -4,11 +4,11 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 2-5, 8-11 and 22 on the map, played as a player plays: start at the map, click, touch, wait, read the screen.
-public class MapJobsTests
+// The map, played as a player plays: start at the map, click, touch, wait, read the screen.
+public class MapTests
 {
     [Fact]
-    public void Job2_MapStartShowsPortalsTopBarAndMissionQueueAndPutsALostItemBackInAPortal()
+    public void MapStartShowsPortalsTopBarAndMissionQueueAndPutsALostItemBackInAPortal()
     {
         string data;
         using (var first = new PlayerSession())
@@ -37,7 +37,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job3_DailyRewardIsCollectedOncePerDayAndTheStreakGrowsOnTheNextDay()
+    public void DailyRewardIsCollectedOncePerDayAndTheStreakGrowsOnTheNextDay()
     {
         var data = Play.Welcomed();
         using (var closed = new PlayerSession("map", data)) // closed without collecting: the reward waits
@@ -59,7 +59,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job4_PortalsOpenTheLevelStartScreenThatSpendsEnergyWhileLockedAndEmptyPortalsSayWhy()
+    public void PortalsOpenTheLevelStartScreenThatSpendsEnergyWhileLockedAndEmptyPortalsSayWhy()
     {
         var data = Play.Welcomed(("unlockedScenes", "2"));
         // an update's catalogue has no Ring of Earth, which portal 1 still holds
@@ -82,7 +82,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job5_ShortEnergyOpensTheEnergyScreenWhereAnEnergyItemOrAnAdRechargesIt()
+    public void ShortEnergyOpensTheEnergyScreenWhereAnEnergyItemOrAnAdRechargesIt()
     {
         var data = Play.Welcomed(("energy", 5));
         using var player = new PlayerSession("map", data);
@@ -101,7 +101,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job8_AWonLevelGivesAPortalRewardOnTheSlotScreenAndAnAdRollsAgain()
+    public void AWonLevelGivesAPortalRewardOnTheSlotScreenAndAnAdRollsAgain()
     {
         // Portal 1 holds a rune (never the first win's reward) and six rewards of 25 coins (no consolation coins are added to six); its own rewards wait in portal 2.
         var data = Play.Welcomed();
@@ -127,7 +127,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job9_TheCollectionScreenShowsWhatIsFoundAndFindsOrBuysAnItemFromItsDetail()
+    public void TheCollectionScreenShowsWhatIsFoundAndFindsOrBuysAnItemFromItsDetail()
     {
         using var player = new PlayerSession("map", Play.Welcomed());
         var screen = player.Run(Play.D + "\nclick CollectionButton\nwait 1\nclick TutorialPopup/close\nshow");
@@ -145,7 +145,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job10_TheShopSellsForCoinsRealMoneyOrAnAdAndItsItemsAreUsed()
+    public void TheShopSellsForCoinsRealMoneyOrAnAdAndItsItemsAreUsed()
     {
         using var player = new PlayerSession("map", Play.Welcomed(("coins", 220), ("energy", 40)));
         var screen = player.Run(Play.D + "\nclick ShopButton\nwait 1\nclick TutorialPopup/close\nshow");
@@ -168,7 +168,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job11_APotionRunsOnATimerAndTheCoinPotionPutsGoldOnThePortalsWhileAnExpiredOneIsGone()
+    public void APotionRunsOnATimerAndTheCoinPotionPutsGoldOnThePortalsWhileAnExpiredOneIsGone()
     {
         var data = Play.Welcomed(("coins", 1000));
         using (var player = new PlayerSession("map", data))
@@ -191,7 +191,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void Job22_TheProgressButtonShowsTheShareOfTheGameDoneAndGrowsWithARewardedMission()
+    public void TheProgressButtonShowsTheShareOfTheGameDoneAndGrowsWithARewardedMission()
     {
         using var player = new PlayerSession();
         Assert.Contains("ProgressButton/ProgressLabel: 3", player.Run("wait 2\nshow"));
