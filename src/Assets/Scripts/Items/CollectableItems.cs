@@ -39,7 +39,7 @@ public static class CollectableItems
 			r.x = float.Parse(xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@x"));
 			r.y = atlas.height-r.height-float.Parse(xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@y"));
 			item.atlasRect = r;
-			item.rotated = (xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@r")=="y")?true:false;
+			item.rotated = (xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@r")=="y");
 			itemsDictionary[key] = item;
 		}
 	}
