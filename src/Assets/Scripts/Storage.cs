@@ -454,7 +454,7 @@ public static class Storage{
 		
 		var_name = "currency_on_portal_unlock"; var_params = new Dictionary<string, object>();
 		var_params.Add("portal", "" + a_land + "-" + Storage.getHighestUnlockedScene(a_land));
-		var_params.Add("coins", ((double)System.Math.Floor(Storage.Coins / 100f)) * 100);
+		var_params.Add("coins", (System.Math.Floor(Storage.Coins / 100f)) * 100);
 		Track.Event(var_name, var_params);
 
 		return true;
@@ -1006,7 +1006,7 @@ public static class Storage{
 						int energy_before_expire = (int)(potion.TimeRemaining.TotalSeconds / 60) * 10;
 						ts = TimeSpan.FromSeconds(potion.TimeRemaining.TotalSeconds);
 						int extra_energy = energyRemaining - energy_before_expire;
-						ts = ts + TimeSpan.FromSeconds(extra_energy * (int)SECONDS_PER_UPDATE + plusMinutes);
+						ts = ts + TimeSpan.FromSeconds(extra_energy * SECONDS_PER_UPDATE + plusMinutes);
 					}
 				}
 			}
