@@ -29,7 +29,7 @@ public static class ItemsAndCollections
 		}
 		for (int set=0; set<Storage.setCount; ++set) {
 			if (set >= Storage.oldSetCount) {
-				for (int portal = 0; portal < 20; ++portal) {
+				for (int portal = 0; portal < Storage.sceneCount; ++portal) {
 					Storage.addPortalFillerItems(portal, set);
 				}
 			}
