@@ -124,7 +124,7 @@ public static class ItemsAndCollections
                 {
                     case "ad":
                         ci.reward = cut[1];
-                        ci.price = -2;
+                        ci.price = CollectionItem.PRICE_AD;
                         break;
                     case "iap_consumable":
                         ci.price = -3;
