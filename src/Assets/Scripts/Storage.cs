@@ -910,7 +910,7 @@ public static class Storage{
 
 	internal static int GetMissionProgress(int a_id)
 	{
-		if(a_id == -1)
+		if(a_id == Mission.DAILY_MISSION_ID)
 		{
 			if(DailyQuestDayOfYear != DateTime.Now.DayOfYear)
 			{
@@ -939,7 +939,7 @@ public static class Storage{
 
 	internal static void SetMissionProgress(int a_id, int a_step)
 	{
-		if(a_id == -1)
+		if(a_id == Mission.DAILY_MISSION_ID)
 		{
 			DailyQuestProgress = a_step;
 			PlayerPrefs.SetInt("dailyquestprogress", DailyQuestProgress);
