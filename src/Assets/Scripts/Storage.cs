@@ -988,10 +988,10 @@ public static class Storage{
 		if(Energy < MaxEnergy){
 			// Calculate the wait time for full energy
 			
-			int plusMinutes = 120; // Buffer, in seconds
+			int bufferSeconds = 120; // Buffer, in seconds
 			int energyRemaining = MaxEnergy - Energy;
 
-			TimeSpan ts = TimeSpan.FromSeconds(energyRemaining * SECONDS_PER_UPDATE + plusMinutes);
+			TimeSpan ts = TimeSpan.FromSeconds(energyRemaining * SECONDS_PER_UPDATE + bufferSeconds);
 			foreach(Potion potion in ActivePotions) 
 			{
 				if(potion.type == PotionType.energy)
@@ -999,14 +999,14 @@ public static class Storage{
 					int energy_time_remaining = (int)(potion.TimeRemaining.TotalSeconds / 60) * 10;
 					if(energy_time_remaining >= energyRemaining)
 					{
-						ts = TimeSpan.FromSeconds(energyRemaining * 6 + plusMinutes);
+						ts = TimeSpan.FromSeconds(energyRemaining * 6 + bufferSeconds);
 					}
 					else
 					{
 						int energy_before_expire = (int)(potion.TimeRemaining.TotalSeconds / 60) * 10;
 						ts = TimeSpan.FromSeconds(potion.TimeRemaining.TotalSeconds);
 						int extra_energy = energyRemaining - energy_before_expire;
-						ts = ts + TimeSpan.FromSeconds(extra_energy * SECONDS_PER_UPDATE + plusMinutes);
+						ts = ts + TimeSpan.FromSeconds(extra_energy * SECONDS_PER_UPDATE + bufferSeconds);
 					}
 				}
 			}
