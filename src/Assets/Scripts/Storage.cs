@@ -422,11 +422,11 @@ public static class Storage{
 	{
 		if(a_land == -1) a_land = _currentLand;
 
-		int key = getScenePlays(a_index, a_land);
+		int plays = getScenePlays(a_index, a_land);
 		int starResult = 0;
-		if(key >= StarPoints[0]) starResult = 1;
-		if(key >= StarPoints[1]) starResult = 2;
-		if(key >= StarPoints[2]) starResult = 3;
+		if(plays >= StarPoints[0]) starResult = 1;
+		if(plays >= StarPoints[1]) starResult = 2;
+		if(plays >= StarPoints[2]) starResult = 3;
 
 		return starResult;
 	}
