@@ -723,7 +723,7 @@ public static class Storage{
 	{
 		if(a_land == -1) a_land = _currentLand;
 
-		List<int> score_rewards = new List<int>();
+		List<int> portals_with_rewards = new List<int>();
 		for(int p = 0; p < sceneCount; ++p)
 		{
 			if(isSceneLocked(p) == false)
@@ -731,13 +731,13 @@ public static class Storage{
 				List<string> rewards = getPortalRewards(p);
 				if(rewards.Count > 0)
 				{
-					score_rewards.Add(p);
+					portals_with_rewards.Add(p);
 				}
 			}
 		}
 
-		if(score_rewards.Count == 0) return -1;
-		return score_rewards[UnityEngine.Random.Range(0, score_rewards.Count)];
+		if(portals_with_rewards.Count == 0) return -1;
+		return portals_with_rewards[UnityEngine.Random.Range(0, portals_with_rewards.Count)];
 	}
 
 	internal static bool isRewardInUnlockedPortal(string a_reward, out int a_portalIndex){
