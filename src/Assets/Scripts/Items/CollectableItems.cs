@@ -61,14 +61,14 @@ public class CollectableItem
 		if (a_centerPivot) {
 			pivot = new Vector2(0.5F, 0.5F);
 		}
-		var sprite1 = new GameObject();
-		sprite1.name = id;
-		var renderer1 = sprite1.AddComponent<SpriteRenderer>();
+		var sprite = new GameObject();
+		sprite.name = id;
+		var renderer1 = sprite.AddComponent<SpriteRenderer>();
 		renderer1.sprite = UnityEngine.Sprite.Create (texture, atlasRect, pivot);
 		if (rotated) {
 			renderer1.transform.eulerAngles = new Vector3 (0, 0, 90);
 		}
-		return sprite1;
+		return sprite;
 	}
 
 	public Sprite rawSprite(bool a_centerPivot) {
