@@ -63,10 +63,10 @@ public class CollectableItem
 		}
 		var sprite = new GameObject();
 		sprite.name = id;
-		var renderer1 = sprite.AddComponent<SpriteRenderer>();
-		renderer1.sprite = UnityEngine.Sprite.Create (texture, atlasRect, pivot);
+		var renderer = sprite.AddComponent<SpriteRenderer>();
+		renderer.sprite = UnityEngine.Sprite.Create (texture, atlasRect, pivot);
 		if (rotated) {
-			renderer1.transform.eulerAngles = new Vector3 (0, 0, 90);
+			renderer.transform.eulerAngles = new Vector3 (0, 0, 90);
 		}
 		return sprite;
 	}
