@@ -290,13 +290,13 @@ public static class Storage{
 
 	private static void saveActivePotions()
 	{
-		string[] x = new string[ActivePotions.Count];
+		string[] potion_strings = new string[ActivePotions.Count];
 		for(int p = 0; p < ActivePotions.Count; ++p)
 		{
-			x[p] = ActivePotions[p].getStorageString();
+			potion_strings[p] = ActivePotions[p].getStorageString();
 		}
 
-		PlayerPrefsX.SetStringArray("activepotions", x);
+		PlayerPrefsX.SetStringArray("activepotions", potion_strings);
 	}
 
 	private static void checkVersion()
