@@ -290,13 +290,13 @@ public static class Storage{
 
 	private static void saveActivePotions()
 	{
-		string[] x = new string[ActivePotions.Count];
+		string[] potion_strings = new string[ActivePotions.Count];
 		for(int p = 0; p < ActivePotions.Count; ++p)
 		{
-			x[p] = ActivePotions[p].getStorageString();
+			potion_strings[p] = ActivePotions[p].getStorageString();
 		}
 
-		PlayerPrefsX.SetStringArray("activepotions", x);
+		PlayerPrefsX.SetStringArray("activepotions", potion_strings);
 	}
 
 	private static void checkVersion()
@@ -422,11 +422,11 @@ public static class Storage{
 	{
 		if(a_land == -1) a_land = _currentLand;
 
-		int key = getScenePlays(a_index, a_land);
+		int plays = getScenePlays(a_index, a_land);
 		int starResult = 0;
-		if(key >= StarPoints[0]) starResult = 1;
-		if(key >= StarPoints[1]) starResult = 2;
-		if(key >= StarPoints[2]) starResult = 3;
+		if(plays >= StarPoints[0]) starResult = 1;
+		if(plays >= StarPoints[1]) starResult = 2;
+		if(plays >= StarPoints[2]) starResult = 3;
 
 		return starResult;
 	}
@@ -454,7 +454,7 @@ public static class Storage{
 		
 		var_name = "currency_on_portal_unlock"; var_params = new Dictionary<string, object>();
 		var_params.Add("portal", "" + a_land + "-" + Storage.getHighestUnlockedScene(a_land));
-		var_params.Add("coins", ((double)System.Math.Floor(Storage.Coins / 100f)) * 100);
+		var_params.Add("coins", (System.Math.Floor(Storage.Coins / 100f)) * 100);
 		Track.Event(var_name, var_params);
 
 		return true;
@@ -723,7 +723,7 @@ public static class Storage{
 	{
 		if(a_land == -1) a_land = _currentLand;
 
-		List<int> score_rewards = new List<int>();
+		List<int> portals_with_rewards = new List<int>();
 		for(int p = 0; p < sceneCount; ++p)
 		{
 			if(isSceneLocked(p) == false)
@@ -731,13 +731,13 @@ public static class Storage{
 				List<string> rewards = getPortalRewards(p);
 				if(rewards.Count > 0)
 				{
-					score_rewards.Add(p);
+					portals_with_rewards.Add(p);
 				}
 			}
 		}
 
-		if(score_rewards.Count == 0) return -1;
-		return score_rewards[UnityEngine.Random.Range(0, score_rewards.Count)];
+		if(portals_with_rewards.Count == 0) return -1;
+		return portals_with_rewards[UnityEngine.Random.Range(0, portals_with_rewards.Count)];
 	}
 
 	internal static bool isRewardInUnlockedPortal(string a_reward, out int a_portalIndex){
@@ -910,7 +910,7 @@ public static class Storage{
 
 	internal static int GetMissionProgress(int a_id)
 	{
-		if(a_id == -1)
+		if(a_id == Mission.DAILY_MISSION_ID)
 		{
 			if(DailyQuestDayOfYear != DateTime.Now.DayOfYear)
 			{
@@ -939,7 +939,7 @@ public static class Storage{
 
 	internal static void SetMissionProgress(int a_id, int a_step)
 	{
-		if(a_id == -1)
+		if(a_id == Mission.DAILY_MISSION_ID)
 		{
 			DailyQuestProgress = a_step;
 			PlayerPrefs.SetInt("dailyquestprogress", DailyQuestProgress);
@@ -988,10 +988,10 @@ public static class Storage{
 		if(Energy < MaxEnergy){
 			// Calculate the wait time for full energy
 			
-			int plusMinutes = 120; // Buffer, in seconds
+			int bufferSeconds = 120; // Buffer, in seconds
 			int energyRemaining = MaxEnergy - Energy;
 
-			TimeSpan ts = TimeSpan.FromSeconds(energyRemaining * SECONDS_PER_UPDATE + plusMinutes);
+			TimeSpan ts = TimeSpan.FromSeconds(energyRemaining * SECONDS_PER_UPDATE + bufferSeconds);
 			foreach(Potion potion in ActivePotions) 
 			{
 				if(potion.type == PotionType.energy)
@@ -999,14 +999,14 @@ public static class Storage{
 					int energy_time_remaining = (int)(potion.TimeRemaining.TotalSeconds / 60) * 10;
 					if(energy_time_remaining >= energyRemaining)
 					{
-						ts = TimeSpan.FromSeconds(energyRemaining * 6 + plusMinutes);
+						ts = TimeSpan.FromSeconds(energyRemaining * 6 + bufferSeconds);
 					}
 					else
 					{
 						int energy_before_expire = (int)(potion.TimeRemaining.TotalSeconds / 60) * 10;
 						ts = TimeSpan.FromSeconds(potion.TimeRemaining.TotalSeconds);
 						int extra_energy = energyRemaining - energy_before_expire;
-						ts = ts + TimeSpan.FromSeconds(extra_energy * (int)SECONDS_PER_UPDATE + plusMinutes);
+						ts = ts + TimeSpan.FromSeconds(extra_energy * SECONDS_PER_UPDATE + bufferSeconds);
 					}
 				}
 			}

@@ -39,7 +39,7 @@ public static class CollectableItems
 			r.x = float.Parse(xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@x"));
 			r.y = atlas.height-r.height-float.Parse(xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@y"));
 			item.atlasRect = r;
-			item.rotated = (xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@r")=="y")?true:false;
+			item.rotated = (xmlNode.GetValue("TextureAtlas>0>sprite>"+i+">@r")=="y");
 			itemsDictionary[key] = item;
 		}
 	}
@@ -61,14 +61,14 @@ public class CollectableItem
 		if (a_centerPivot) {
 			pivot = new Vector2(0.5F, 0.5F);
 		}
-		var sprite1 = new GameObject();
-		sprite1.name = id;
-		var renderer1 = sprite1.AddComponent<SpriteRenderer>();
-		renderer1.sprite = UnityEngine.Sprite.Create (texture, atlasRect, pivot);
+		var sprite = new GameObject();
+		sprite.name = id;
+		var renderer = sprite.AddComponent<SpriteRenderer>();
+		renderer.sprite = UnityEngine.Sprite.Create (texture, atlasRect, pivot);
 		if (rotated) {
-			renderer1.transform.eulerAngles = new Vector3 (0, 0, 90);
+			renderer.transform.eulerAngles = new Vector3 (0, 0, 90);
 		}
-		return sprite1;
+		return sprite;
 	}
 
 	public Sprite rawSprite(bool a_centerPivot) {
