@@ -5,7 +5,7 @@ public class Fireworks : MonoBehaviour {
     public ParticleSystem FireworksTrail;
     public ParticleSystem FireworksColour;
 
-    int _numberOfTrialParticles;
+    int _numberOfTrailParticles;
     int _numberOfColourParticles;
 
     void Start () {
@@ -13,7 +13,7 @@ public class Fireworks : MonoBehaviour {
     }
 	
 	void Update () {
-        if (FireworksTrail.particleCount > _numberOfTrialParticles)
+        if (FireworksTrail.particleCount > _numberOfTrailParticles)
         {
             SoundController.playSound("fireworks_wiii", 1, -1, 0, 0, Random.Range(0.9f, 1.1f));
         }
@@ -23,7 +23,7 @@ public class Fireworks : MonoBehaviour {
             SoundController.playSound("fireworks_boom", 1, -1, 0, 0, Random.Range(0.9f, 1.1f));
         }
 
-        _numberOfTrialParticles = FireworksTrail.particleCount;
+        _numberOfTrailParticles = FireworksTrail.particleCount;
         _numberOfColourParticles = FireworksColour.particleCount;
     }
 }
