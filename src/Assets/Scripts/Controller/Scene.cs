@@ -90,9 +90,9 @@ public class Scene : MonoBehaviour
 		    allItems.RemoveAt(item);
 	    }
 
-        int extraItemss = (int)(_difficulty * (allItems.Count - 1));
+        int extraItemCount = (int)(_difficulty * (allItems.Count - 1));
 
-	    for (int i = 0; i < extraItemss; i++)
+	    for (int i = 0; i < extraItemCount; i++)
 	    {
 		    int item = UnityEngine.Random.Range(0, allItems.Count);
 		    extraItems.Add(allItems[item]);
