@@ -166,7 +166,7 @@ public class Scene : MonoBehaviour
 		}
 	}
 
-	void mouseOrTapEnded(Vector2 a_postion )
+	void mouseOrTapEnded(Vector2 a_position )
 	{
         if (GlobalUICanvas.Inst.AnyPanelsOpen )
         {
@@ -181,7 +181,7 @@ public class Scene : MonoBehaviour
         }
 
         //if touch is on UI
-        if (a_postion.y > ScenePlacement.UpperSceneLimitY || a_postion.y < ScenePlacement.LowerSceneLimitY )
+        if (a_position.y > ScenePlacement.UpperSceneLimitY || a_position.y < ScenePlacement.LowerSceneLimitY )
 		{
 			return;
 		}
@@ -193,7 +193,7 @@ public class Scene : MonoBehaviour
         }
 
         //if touch is in the scene
-        Vector3 screenRay = Camera.main.ScreenToWorldPoint(a_postion);
+        Vector3 screenRay = Camera.main.ScreenToWorldPoint(a_position);
 		RaycastHit[] hit = Physics.RaycastAll(screenRay, new Vector3(0, 0, 1));
 
 		bool found = false;
