@@ -85,18 +85,18 @@ public class Scene : MonoBehaviour
 
 	    for (int i = 0; i < _itemsToSearch; i++)
 	    {
-			    int item = UnityEngine.Random.Range(0, (int) (allItems.Count * _difficulty));
-		    searchItems.Add(allItems[item]);
-		    allItems.RemoveAt(item);
+			    int index = UnityEngine.Random.Range(0, (int) (allItems.Count * _difficulty));
+		    searchItems.Add(allItems[index]);
+		    allItems.RemoveAt(index);
 	    }
 
         int extraItemCount = (int)(_difficulty * (allItems.Count - 1));
 
 	    for (int i = 0; i < extraItemCount; i++)
 	    {
-		    int item = UnityEngine.Random.Range(0, allItems.Count);
-		    extraItems.Add(allItems[item]);
-		    allItems.RemoveAt(item);
+		    int index = UnityEngine.Random.Range(0, allItems.Count);
+		    extraItems.Add(allItems[index]);
+		    allItems.RemoveAt(index);
 	    }
 
 	    foreach (Item item in allItems)
