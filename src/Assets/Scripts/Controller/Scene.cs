@@ -116,7 +116,7 @@ public class Scene : MonoBehaviour
         item.transform.parent = this.gameObject.transform;
 
         float x = ((float)a_item.x / 100);
-        float y = ((float)(1648 - a_item.y) / 100);
+        float y = ((ScenePlacement.sceneBackgroundHeight - a_item.y) / 100);
 
         Vector3 s = new Vector3(2, 2, 2);
         item.transform.localScale = s;
@@ -205,7 +205,7 @@ public class Scene : MonoBehaviour
 			hitPoint.y = hitPoint.y * 100;
 
 			// invert it!
-			hitPoint.y = 1648 - hitPoint.y;
+			hitPoint.y = ScenePlacement.sceneBackgroundHeight - hitPoint.y;
 
 			if (checkPoint(hitPoint))
 			{
