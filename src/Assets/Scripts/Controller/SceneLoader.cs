@@ -84,7 +84,7 @@ public class SceneLoader
 				r.y = _atlas.height - r.height - float.Parse(xmlRoot.GetValue("TextureAtlas>0>sprite>" + i + ">@y"));
 
 				item.atlasRect = r;
-				item.rotated = xmlRoot.GetValue("TextureAtlas>0>sprite>" + i + ">@r") == "y" ? true : false;
+				item.rotated = xmlRoot.GetValue("TextureAtlas>0>sprite>" + i + ">@r") == "y";
 				item.Mirror( _isMirror);
 			}
 			else
