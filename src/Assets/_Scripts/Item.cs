@@ -63,8 +63,7 @@ public class Item
         if (a_centerPivot) {
             pivot = new Vector2(0.5f, 0.5f);
         }
-        Sprite sprite = Sprite.Create(texture, atlasRect, pivot);
-        return sprite;
+        return Sprite.Create(texture, atlasRect, pivot);
     }
 
     void updateSceneRect() {
