@@ -147,9 +147,9 @@ public class ItemsPanelController : MonoBehaviour {
 
     internal Item GetRandomPanelItem() {
 
-        Item[] rndArra = new Item[currentSearchItems.Count];
-        currentSearchItems.Values.CopyTo(rndArra, 0);
-        return (rndArra[Random.Range(0, rndArra.Length)]);
+        Item[] panelItems = new Item[currentSearchItems.Count];
+        currentSearchItems.Values.CopyTo(panelItems, 0);
+        return (panelItems[Random.Range(0, panelItems.Length)]);
     }
 
     private void DestroyRedundantGameObjects() {
