@@ -85,18 +85,18 @@ public class Scene : MonoBehaviour
 
 	    for (int i = 0; i < _itemsToSearch; i++)
 	    {
-			    int item = UnityEngine.Random.Range(0, (int) (allItems.Count * _difficulty));
-		    searchItems.Add(allItems[item]);
-		    allItems.RemoveAt(item);
+			    int index = UnityEngine.Random.Range(0, (int) (allItems.Count * _difficulty));
+		    searchItems.Add(allItems[index]);
+		    allItems.RemoveAt(index);
 	    }
 
-        int extraItemss = (int)(_difficulty * (allItems.Count - 1));
+        int extraItemCount = (int)(_difficulty * (allItems.Count - 1));
 
-	    for (int i = 0; i < extraItemss; i++)
+	    for (int i = 0; i < extraItemCount; i++)
 	    {
-		    int item = UnityEngine.Random.Range(0, allItems.Count);
-		    extraItems.Add(allItems[item]);
-		    allItems.RemoveAt(item);
+		    int index = UnityEngine.Random.Range(0, allItems.Count);
+		    extraItems.Add(allItems[index]);
+		    allItems.RemoveAt(index);
 	    }
 
 	    foreach (Item item in allItems)
@@ -116,7 +116,7 @@ public class Scene : MonoBehaviour
         item.transform.parent = this.gameObject.transform;
 
         float x = ((float)a_item.x / 100);
-        float y = ((float)(1648 - a_item.y) / 100);
+        float y = ((ScenePlacement.sceneBackgroundHeight - a_item.y) / 100);
 
         Vector3 s = new Vector3(2, 2, 2);
         item.transform.localScale = s;
@@ -166,7 +166,7 @@ public class Scene : MonoBehaviour
 		}
 	}
 
-	void mouseOrTapEnded(Vector2 a_postion )
+	void mouseOrTapEnded(Vector2 a_position )
 	{
         if (GlobalUICanvas.Inst.AnyPanelsOpen )
         {
@@ -181,7 +181,7 @@ public class Scene : MonoBehaviour
         }
 
         //if touch is on UI
-        if (a_postion.y > ScenePlacement.UpperSceneLimitY || a_postion.y < ScenePlacement.LowerSceneLimitY )
+        if (a_position.y > ScenePlacement.UpperSceneLimitY || a_position.y < ScenePlacement.LowerSceneLimitY )
 		{
 			return;
 		}
@@ -193,7 +193,7 @@ public class Scene : MonoBehaviour
         }
 
         //if touch is in the scene
-        Vector3 screenRay = Camera.main.ScreenToWorldPoint(a_postion);
+        Vector3 screenRay = Camera.main.ScreenToWorldPoint(a_position);
 		RaycastHit[] hit = Physics.RaycastAll(screenRay, new Vector3(0, 0, 1));
 
 		bool found = false;
@@ -205,7 +205,7 @@ public class Scene : MonoBehaviour
 			hitPoint.y = hitPoint.y * 100;
 
 			// invert it!
-			hitPoint.y = 1648 - hitPoint.y;
+			hitPoint.y = ScenePlacement.sceneBackgroundHeight - hitPoint.y;
 
 			if (checkPoint(hitPoint))
 			{
