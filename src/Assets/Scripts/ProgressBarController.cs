@@ -49,7 +49,7 @@ public class ProgressBarController : MonoBehaviour
 
         for (int i = 0; i < segmentCount; i++)
         {
-            GameObject newSegment = (GameObject)GameObject.Instantiate(Segment, Bar.transform);
+            GameObject newSegment = GameObject.Instantiate(Segment, Bar.transform);
             newSegment.transform.SetAsFirstSibling();
 
             RectTransform rectTransform = newSegment.GetComponent<RectTransform>();
