@@ -150,12 +150,12 @@ public class MapController : MonoBehaviour
 
     private void loadPortals()
     {
-        _portals = new Portal[20];
+        _portals = new Portal[Storage.sceneCount];
         for (int s = 0; s < Storage.setCount; s++)
         {
             int relativeToActiveLand = s - Storage.CurrentLand;
             //всего 20 уровней на карте на один остров
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Storage.sceneCount; i++)
             {
                 GameObject instance = Instantiate(portalPrefab, maps[s].transform.parent);
                 Vector3 pos = portalGameObjects[i].transform.localPosition;
