@@ -35,7 +35,7 @@ public class PortalInventory {
 
 	public PortalInventory()
 	{
-		_portals = new List<string>[20];
+		_portals = new List<string>[Storage.sceneCount];
 		Clear();
 	}
 	
