@@ -48,10 +48,10 @@ public class LandNameController : MonoBehaviour
     {
         _caption = Translations.translate("land_"+a_index, null, false);
         _index = a_index;
-        bool itemsLeft = _index != Storage.CurrentLand && _index <= Storage.UnlockedLands;
+        bool canEnterLand = _index != Storage.CurrentLand && _index <= Storage.UnlockedLands;
         bool wasLastLand = a_index == Storage.CurrentLand;
 
-        if (itemsLeft)
+        if (canEnterLand)
         {
             showButton();
         }
