@@ -52,12 +52,12 @@ public class RuneStonePortalUnlock : MonoBehaviour {
 
     private Vector3 calcAnchoredTargetPos()
     {
-        GameObject equals = _mc.GetPortal(Storage.getHighestUnlockedScene(-1));
+        GameObject portal = _mc.GetPortal(Storage.getHighestUnlockedScene(-1));
         RectTransform trans = GetComponent<RectTransform>();
         Canvas can = GetComponentInParent<Canvas>();
         RectTransform otherTrans = can.GetComponent<RectTransform>();
-        Vector3 pos = equals.transform.position;
-        SpriteRenderer sRend = equals.GetComponent<SpriteRenderer>();
+        Vector3 pos = portal.transform.position;
+        SpriteRenderer sRend = portal.GetComponent<SpriteRenderer>();
         pos.y += sRend.bounds.extents.y;
         Vector2 viewpos = Camera.main.WorldToViewportPoint(pos);
         Vector2 anchoredPosition = new Vector2(viewpos.x * otherTrans.sizeDelta.x - otherTrans.sizeDelta.x * 0.5f,
