@@ -60,10 +60,7 @@ public class RuneStonePortalUnlock : MonoBehaviour {
         SpriteRenderer sRend = portal.GetComponent<SpriteRenderer>();
         pos.y += sRend.bounds.extents.y;
         Vector2 viewpos = Camera.main.WorldToViewportPoint(pos);
-        Vector2 anchoredPosition = new Vector2(viewpos.x * otherTrans.sizeDelta.x - otherTrans.sizeDelta.x * 0.5f,
+        return new Vector2(viewpos.x * otherTrans.sizeDelta.x - otherTrans.sizeDelta.x * 0.5f,
             viewpos.y * otherTrans.sizeDelta.y - otherTrans.sizeDelta.y * 0.5f);
-
-
-        return anchoredPosition;
     }
 }
