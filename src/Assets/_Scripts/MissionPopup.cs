@@ -111,10 +111,10 @@ public class MissionPopup : MonoBehaviour
         _background.transform.localScale = MapController.Inst.Path.transform.parent.localScale * 3;
 
         float offset = 2.3f;
-        string question_map_offset_setting = Translations.translate("land_" + Storage.CurrentLand + "_quest_map_pos");
-        if (question_map_offset_setting != string.Empty)
+        string quest_map_offset_setting = Translations.translate("land_" + Storage.CurrentLand + "_quest_map_pos");
+        if (quest_map_offset_setting != string.Empty)
         {
-            offset = float.Parse(question_map_offset_setting, System.Globalization.CultureInfo.InvariantCulture);
+            offset = float.Parse(quest_map_offset_setting, System.Globalization.CultureInfo.InvariantCulture);
         }
         _background.transform.localPosition = new Vector3(0, offset, 0);
         _background.SetActive(true);
