@@ -235,7 +235,7 @@ public class MissionPopup : MonoBehaviour
         _timeSinceLastTouch = 0;
         setMissionProgress();
 
-        if (_mission.IsDailyQuest && !_mission.IsPenultimateStep)
+        if (_mission.IsDailyQuest && !_mission.IsLastStep)
         {
             GlobalUICanvas.Inst.PanelIsClosed("MissionPopup");
             HiddenObjectGame.scene_id = -2;

@@ -130,7 +130,7 @@ public class Mission {
 		}
 	}
 
-	public bool IsPenultimateStep { get {
+	public bool IsLastStep { get {
 			return (CurrentStep == MissionSteps.Count - 1);
 		}
 	}
