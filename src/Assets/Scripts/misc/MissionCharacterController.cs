@@ -68,9 +68,9 @@ public class MissionCharacterController : MonoBehaviour
             isNewCharacter = _previousCharacter.ToString() != mc.ToString();
         }
 
-        bool isOverrideEffect = _previousOverrideEffect != a_overrideEffect;
+        bool isNewOverrideEffect = _previousOverrideEffect != a_overrideEffect;
         
-        if(!isNewCharacter && !isOverrideEffect)
+        if(!isNewCharacter && !isNewOverrideEffect)
             return;
         
         _previousCharacter = mc;
@@ -105,7 +105,7 @@ public class MissionCharacterController : MonoBehaviour
                 if (ct.name == effectName || ct.name == "image" || ct.name == "shadow")
                 {
                     //Hack so clones effects are reloaded
-                    if (isNewCharacter && !isOverrideEffect)
+                    if (isNewCharacter && !isNewOverrideEffect)
                     {
                         ct.gameObject.SetActive(false);
                     }
