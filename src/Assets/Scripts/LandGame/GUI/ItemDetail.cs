@@ -41,7 +41,7 @@ public class ItemDetail : MonoBehaviour
 		_returnToCollectionscreen = a_returnToCollectionscreen;
 		_collectionItem = ItemsAndCollections.getItem(_id);
 		_return_to_mission = a_return_to_mission;
-		_openedFromLevelStartScreen = (_portalId == -1) ? false : true;
+		_openedFromLevelStartScreen = _portalId != -1;
 
 		cleanup();
 
