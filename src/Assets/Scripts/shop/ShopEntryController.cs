@@ -113,7 +113,7 @@ public class ShopEntryController : MonoBehaviour
         // *** BUY BUTTON ***
         _buyButtonAction = ButtonAction.buy;
 
-        if (_item.price == -2)
+        if (_item.price == CollectionItem.PRICE_AD)
             _buyButtonAction = ButtonAction.ad;
         
         if(_item.price == -3)
