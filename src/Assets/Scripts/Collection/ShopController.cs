@@ -111,7 +111,6 @@ public class ShopController : MonoBehaviour {
 	}
 
 	public void Flash(string a_type) {
-		string type = a_type;
 		ShopEntryController[] actSubCat = shop.GetComponentsInChildren<ShopEntryController>();
 		bool flashed = false;
 		float space = shop.GetComponent<VerticalLayoutGroup>().spacing;
