@@ -92,18 +92,17 @@ public class ShopController : MonoBehaviour {
 	}
 
 	public void Open(string a_type = "") {
-		string type = a_type;
 		if(!isPanelOpen) {
 			SoftKeys.BackButtonCallback = delegate {
 				Close();
 			};
-			if(type != string.Empty) {
-				setSubShop(type);
+			if(a_type != string.Empty) {
+				setSubShop(a_type);
 			}
 			Toggle();
 		} else {
-			if(type != string.Empty) {
-				setSubShop(type);
+			if(a_type != string.Empty) {
+				setSubShop(a_type);
 			} else {
 				Close();
 			}
