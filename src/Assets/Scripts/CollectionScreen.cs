@@ -28,9 +28,9 @@ public class CollectionScreen : MonoBehaviour
         _rectTransform = GetComponent<RectTransform>();
         if (_isInitDone == false)
         {
-            var pos2 = _rectTransform.localPosition;
-            pos2.x = 0;
-            _rectTransform.localPosition = pos2;
+            var pos = _rectTransform.localPosition;
+            pos.x = 0;
+            _rectTransform.localPosition = pos;
 
 
             var size = _rectTransform.sizeDelta;
