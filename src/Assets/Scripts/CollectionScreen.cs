@@ -147,10 +147,10 @@ public class CollectionScreen : MonoBehaviour
         if (collectionRewardExists)
             show_price = false;
 
-        bool show_return_to_map = true;
+        bool return_to_collection_screen = true;
 
         if (a_force_return_to_map)
-            show_return_to_map = false;
+            return_to_collection_screen = false;
 
         if (a_force_no_buy)
             show_price = false;
@@ -168,7 +168,7 @@ public class CollectionScreen : MonoBehaviour
             show_price = false;
         }
 
-        ItemDetail.Inst.Show(a_id, show_return_to_map, show_buy, show_price, a_return_to_mission, a_is_collection_reward, a_portalId);
+        ItemDetail.Inst.Show(a_id, return_to_collection_screen, show_buy, show_price, a_return_to_mission, a_is_collection_reward, a_portalId);
     }
 
     internal void open()
