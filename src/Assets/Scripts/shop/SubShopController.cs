@@ -18,7 +18,7 @@ public class SubShopController : MonoBehaviour
 
     void loadItems()
     {
-        var dict=new List<CollectionItem>();
+        var items=new List<CollectionItem>();
 
         // mission items appear in the same screen, so they need to be treated different.
         bool isMissionItemScreen = false;
@@ -30,11 +30,11 @@ public class SubShopController : MonoBehaviour
             }
             
             
-            List<CollectionItem> subDict=ItemsAndCollections.getItemsOfType(type);
-            dict.AddRange(subDict);
+            List<CollectionItem> itemsOfType=ItemsAndCollections.getItemsOfType(type);
+            items.AddRange(itemsOfType);
         }
         
-        foreach (CollectionItem item in dict)
+        foreach (CollectionItem item in items)
         {
             var itemCount = Storage.CountInventoryItem(item.id, isMissionItemScreen);
             if (item.type == ItemType.missionitem && itemCount < 1)
