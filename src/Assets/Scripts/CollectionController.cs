@@ -48,14 +48,14 @@ public class CollectionController : MonoBehaviour
 
         Caption.text = a_collection.name;
 
-        var c = 6;
+        var slotCount = 6;
         var usedWidth = 520f;
-        var dx = usedWidth / (c - 1);
+        var dx = usedWidth / (slotCount - 1);
 
         var pos = new Vector3(-usedWidth / 2, 7.7f);
         var allItemsInInventory = true;
 
-        for (int i = 0; i < c - 1; i++)
+        for (int i = 0; i < slotCount - 1; i++)
         {
             var item = Instantiate(CollectionItemPrefab, transform);
             var collectionItemController = item.GetComponent<CollectionItemController>();
