@@ -92,18 +92,17 @@ public class ShopController : MonoBehaviour {
 	}
 
 	public void Open(string a_type = "") {
-		string type = a_type;
 		if(!isPanelOpen) {
 			SoftKeys.BackButtonCallback = delegate {
 				Close();
 			};
-			if(type != string.Empty) {
-				setSubShop(type);
+			if(a_type != string.Empty) {
+				setSubShop(a_type);
 			}
 			Toggle();
 		} else {
-			if(type != string.Empty) {
-				setSubShop(type);
+			if(a_type != string.Empty) {
+				setSubShop(a_type);
 			} else {
 				Close();
 			}
@@ -111,7 +110,6 @@ public class ShopController : MonoBehaviour {
 	}
 
 	public void Flash(string a_type) {
-		string type = a_type;
 		ShopEntryController[] actSubCat = shop.GetComponentsInChildren<ShopEntryController>();
 		bool flashed = false;
 		float space = shop.GetComponent<VerticalLayoutGroup>().spacing;
