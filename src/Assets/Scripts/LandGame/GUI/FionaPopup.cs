@@ -173,7 +173,7 @@ public class FionaPopup : MonoBehaviour
 		{
 			if(land != Storage.CurrentLand && land <= Storage.UnlockedLands)
 			{
-				for (int scene = 0; scene < 20; scene++) 
+				for (int scene = 0; scene < Storage.sceneCount; scene++) 
 				{
 					if(Storage.isSceneLocked(scene, land) == true)
 					{
@@ -290,7 +290,7 @@ public class FionaPopup : MonoBehaviour
 
 	private void AddRunesAndGemsFromPortals()
 	{
-		for(int scene = 0; scene < 20; scene++) 
+		for(int scene = 0; scene < Storage.sceneCount; scene++) 
 		{
 			if(Storage.isSceneLocked(scene, -1) == false)
 			{
@@ -328,7 +328,7 @@ public class FionaPopup : MonoBehaviour
 
 	private void AddItemsFromPortals()
 	{
-		for(int scene = 0; scene < 20; scene++) 
+		for(int scene = 0; scene < Storage.sceneCount; scene++) 
 		{
 			if(Storage.isSceneLocked(scene, -1) == false)
 			{
