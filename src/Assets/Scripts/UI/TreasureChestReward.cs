@@ -66,10 +66,10 @@ public class TreasureChestReward : MonoBehaviour {
 		_rewards.Add(possibleRewards[Random.Range(0, possibleRewards.Count)]);
 		_rewards.Add(possibleRewards[Random.Range(0, possibleRewards.Count)]);
 
-		RewardParser result = GameObject.Find("RewardParser").GetComponent<RewardParser>();
-		Reward1.sprite = result.GetSpriteForReward(_rewards[0]);
-		Reward2.sprite = result.GetSpriteForReward(_rewards[1]);
-		Reward3.sprite = result.GetSpriteForReward(_rewards[2]);
+		RewardParser rewardParser = GameObject.Find("RewardParser").GetComponent<RewardParser>();
+		Reward1.sprite = rewardParser.GetSpriteForReward(_rewards[0]);
+		Reward2.sprite = rewardParser.GetSpriteForReward(_rewards[1]);
+		Reward3.sprite = rewardParser.GetSpriteForReward(_rewards[2]);
 	}
 
 	void Update () {
