@@ -74,14 +74,14 @@ public class DailyRewardScreen : MonoBehaviour
         }
         setRewardDay(_currentDay);
 
-        TextMeshProUGUI t2 = CollectButton.gameObject.GetComponentInChildren<TextMeshProUGUI>();
+        TextMeshProUGUI buttonText = CollectButton.gameObject.GetComponentInChildren<TextMeshProUGUI>();
         if (_hasRewardToday)
         {
-            t2.text = Translations.translate("daily_reward_collect_button");
+            buttonText.text = Translations.translate("daily_reward_collect_button");
         }
         else
         {
-            t2.text = Translations.translate("daily_reward_close_button");
+            buttonText.text = Translations.translate("daily_reward_close_button");
         }
     }
 
