@@ -122,7 +122,7 @@ public class FionaPopup : MonoBehaviour
 	{
 		FionaMessage message = new FionaMessage();
 
-		int free_energy_cost = ItemsAndCollections.getItem("energy_50").price;
+		int energy_spell_cost = ItemsAndCollections.getItem("energy_50").price;
 
 		if(Storage.HasInventoryItem("energy_50") || Storage.HasInventoryItem("energy_100"))
 		{
@@ -133,7 +133,7 @@ public class FionaPopup : MonoBehaviour
                 ShopController.Inst.Open("energy");
             };
 		}
-		else if(Storage.Coins >= free_energy_cost)
+		else if(Storage.Coins >= energy_spell_cost)
 		{
 			message.message = Translations.translate("fiona_buy_spell");
 			message.button = Translations.translate("fiona_show_button");
