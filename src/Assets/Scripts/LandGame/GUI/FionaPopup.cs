@@ -60,7 +60,7 @@ public class FionaPopup : MonoBehaviour
 			_fionaMessages.Clear();
 		}
 
-		AddRunesAndGemsFromMissions();
+		AddMissionMessages();
 
 		if(_fionaMessages.Count == 0 && _portalRuneAvailableButNoEnergy)
 		{
@@ -235,7 +235,7 @@ public class FionaPopup : MonoBehaviour
 		}
 	}
 
-	private void AddRunesAndGemsFromMissions()
+	private void AddMissionMessages()
 	{
 		foreach(Mission _mission in Missions.getLandMissions(-1))
 		{
