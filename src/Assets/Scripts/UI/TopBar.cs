@@ -49,9 +49,9 @@ public class TopBar : MonoBehaviour {
 		float closeHeight = rectTransform.rect.height;
 		Canvas canvas = transform.root.GetComponentInChildren<Canvas>();
 		float openHeight = canvas.GetComponent<RectTransform>().rect.height;
-		Vector2 ss = rectTransform.sizeDelta;
-		ss.y = openHeight;
-		rectTransform.sizeDelta = ss;
+		Vector2 size = rectTransform.sizeDelta;
+		size.y = openHeight;
+		rectTransform.sizeDelta = size;
 		_openY = rectTransform.localPosition.y;
 		Vector2 newPos = rectTransform.anchoredPosition;
 		newPos.y = openHeight - closeHeight;
