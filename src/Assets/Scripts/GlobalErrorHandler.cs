@@ -18,13 +18,13 @@ public class GlobalErrorHandler : MonoBehaviour
         if (type == LogType.Exception
          && stackTrace.Contains("MapController.Update ()") == false)
         {
-            var method = "exception";
+            var eventName = "exception";
             var param = new Dictionary<string, object>()
             {
                 { "logString", condition },
                 { "stackTrace", stackTrace }
             };
-            Track.Event(method, param);
+            Track.Event(eventName, param);
         }
     }
 }
