@@ -7,7 +7,7 @@ public class Fiona : MonoBehaviour {
         public float a_wiggleSpeed;
         public float wiggleDistance;
 
-        private float _a;
+        private float _bobAngle;
         private float _w;
         private float _offsetFromCenter;
         private float _baseY;
@@ -39,10 +39,10 @@ public class Fiona : MonoBehaviour {
 
         void Update()
         {
-            _a += a_speed * Time.deltaTime;
+            _bobAngle += a_speed * Time.deltaTime;
             _w += a_wiggleSpeed * Time.deltaTime;
             _pos = transform.position;
-            _pos.y = _baseY + Mathf.Cos(_a) * distance;
+            _pos.y = _baseY + Mathf.Cos(_bobAngle) * distance;
             transform.position = _pos;
 
             _rot.z = Mathf.Cos(_w) * wiggleDistance;
