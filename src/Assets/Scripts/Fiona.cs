@@ -8,7 +8,7 @@ public class Fiona : MonoBehaviour {
         public float wiggleDistance;
 
         private float _bobAngle;
-        private float _w;
+        private float _wiggleAngle;
         private float _offsetFromCenter;
         private float _baseY;
         private Vector3 _pos;
@@ -40,12 +40,12 @@ public class Fiona : MonoBehaviour {
         void Update()
         {
             _bobAngle += a_speed * Time.deltaTime;
-            _w += a_wiggleSpeed * Time.deltaTime;
+            _wiggleAngle += a_wiggleSpeed * Time.deltaTime;
             _pos = transform.position;
             _pos.y = _baseY + Mathf.Cos(_bobAngle) * distance;
             transform.position = _pos;
 
-            _rot.z = Mathf.Cos(_w) * wiggleDistance;
+            _rot.z = Mathf.Cos(_wiggleAngle) * wiggleDistance;
             transform.eulerAngles = _rot;
 
             _scale.x = _pos.x < 0 ? _lookRightScale : _lookLeftScale;
