@@ -11,7 +11,7 @@ public class FionaController : MonoBehaviour
 
     private Vector3 _fionaPos;
     private Vector3 _shadowScale;
-    private float _a;
+    private float _bobAngle;
 
     void Start()
     {
@@ -21,13 +21,13 @@ public class FionaController : MonoBehaviour
     
     void Update ()
     {
-        _a += Time.deltaTime * Speed;
+        _bobAngle += Time.deltaTime * Speed;
 
         Vector3 pos = _fionaPos;
-        pos.y += Mathf.Sin(_a) * DistanceFiona;
+        pos.y += Mathf.Sin(_bobAngle) * DistanceFiona;
         Fiona.transform.localPosition = pos;
 
-        float x = _shadowScale.x + Mathf.Sin(_a) * DistanceShadow;
+        float x = _shadowScale.x + Mathf.Sin(_bobAngle) * DistanceShadow;
         Shadow.transform.localScale = new Vector3(x, x, x);
     }
 }
