@@ -60,7 +60,7 @@ public class FionaPopup : MonoBehaviour
 			_fionaMessages.Clear();
 		}
 
-		AddRunesAndGemsFromMissions();
+		AddMissionMessages();
 
 		if(_fionaMessages.Count == 0 && _portalRuneAvailableButNoEnergy)
 		{
@@ -122,7 +122,7 @@ public class FionaPopup : MonoBehaviour
 	{
 		FionaMessage message = new FionaMessage();
 
-		int free_energy_cost = ItemsAndCollections.getItem("energy_50").price;
+		int energy_spell_cost = ItemsAndCollections.getItem("energy_50").price;
 
 		if(Storage.HasInventoryItem("energy_50") || Storage.HasInventoryItem("energy_100"))
 		{
@@ -133,7 +133,7 @@ public class FionaPopup : MonoBehaviour
                 ShopController.Inst.Open("energy");
             };
 		}
-		else if(Storage.Coins >= free_energy_cost)
+		else if(Storage.Coins >= energy_spell_cost)
 		{
 			message.message = Translations.translate("fiona_buy_spell");
 			message.button = Translations.translate("fiona_show_button");
@@ -173,7 +173,7 @@ public class FionaPopup : MonoBehaviour
 		{
 			if(land != Storage.CurrentLand && land <= Storage.UnlockedLands)
 			{
-				for (int scene = 0; scene < 20; scene++) 
+				for (int scene = 0; scene < Storage.sceneCount; scene++) 
 				{
 					if(Storage.isSceneLocked(scene, land) == true)
 					{
@@ -235,7 +235,7 @@ public class FionaPopup : MonoBehaviour
 		}
 	}
 
-	private void AddRunesAndGemsFromMissions()
+	private void AddMissionMessages()
 	{
 		foreach(Mission _mission in Missions.getLandMissions(-1))
 		{
@@ -290,7 +290,7 @@ public class FionaPopup : MonoBehaviour
 
 	private void AddRunesAndGemsFromPortals()
 	{
-		for(int scene = 0; scene < 20; scene++) 
+		for(int scene = 0; scene < Storage.sceneCount; scene++) 
 		{
 			if(Storage.isSceneLocked(scene, -1) == false)
 			{
@@ -328,7 +328,7 @@ public class FionaPopup : MonoBehaviour
 
 	private void AddItemsFromPortals()
 	{
-		for(int scene = 0; scene < 20; scene++) 
+		for(int scene = 0; scene < Storage.sceneCount; scene++) 
 		{
 			if(Storage.isSceneLocked(scene, -1) == false)
 			{
