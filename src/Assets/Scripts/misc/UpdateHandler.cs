@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public class UpdateHandler : MonoBehaviour
 {
-	private string upfateFileName = "update_";
+	private string updateFileName = "update_";
 	private string upfatePrefix = ".zip";
 	private string updateFileRandomizer = "";
 
@@ -42,7 +42,7 @@ public class UpdateHandler : MonoBehaviour
 
 		if (PlayerPrefsX.GetBool("downloadBeta"))
 		{
-			upfateFileName = "_" + upfateFileName;
+			updateFileName = "_" + updateFileName;
 			updateFileRandomizer = "?test" + UnityEngine.Random.value;
 			PlayerPrefsX.SetBool("downloadBeta", false);
 		}
@@ -135,7 +135,7 @@ public class UpdateHandler : MonoBehaviour
 		{
 			_updatesToDownload++;
 			a_updateVersion++;
-			downloadBytes = fileSizeInBytes(upfateFileName + a_updateVersion + upfatePrefix + updateFileRandomizer);
+			downloadBytes = fileSizeInBytes(updateFileName + a_updateVersion + upfatePrefix + updateFileRandomizer);
 			bytes += downloadBytes;
 		} while (downloadBytes > 0);
 		_updatesToDownload--; //last is a fail
@@ -175,7 +175,7 @@ public class UpdateHandler : MonoBehaviour
 				_downloadNext = false;
 				_downloadingIndex++;
 				updateVersion++;
-				StartCoroutine(Download(upfateFileName + updateVersion + upfatePrefix));
+				StartCoroutine(Download(updateFileName + updateVersion + upfatePrefix));
 			}
 		}
 	}
