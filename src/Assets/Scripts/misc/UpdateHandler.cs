@@ -11,7 +11,7 @@ using UnityEngine.UI;
 public class UpdateHandler : MonoBehaviour
 {
 	private string updateFileName = "update_";
-	private string upfatePrefix = ".zip";
+	private string updateFileExtension = ".zip";
 	private string updateFileRandomizer = "";
 
 	public GameObject NextButtonGO;
@@ -135,7 +135,7 @@ public class UpdateHandler : MonoBehaviour
 		{
 			_updatesToDownload++;
 			a_updateVersion++;
-			downloadBytes = fileSizeInBytes(updateFileName + a_updateVersion + upfatePrefix + updateFileRandomizer);
+			downloadBytes = fileSizeInBytes(updateFileName + a_updateVersion + updateFileExtension + updateFileRandomizer);
 			bytes += downloadBytes;
 		} while (downloadBytes > 0);
 		_updatesToDownload--; //last is a fail
@@ -175,7 +175,7 @@ public class UpdateHandler : MonoBehaviour
 				_downloadNext = false;
 				_downloadingIndex++;
 				updateVersion++;
-				StartCoroutine(Download(updateFileName + updateVersion + upfatePrefix));
+				StartCoroutine(Download(updateFileName + updateVersion + updateFileExtension));
 			}
 		}
 	}
