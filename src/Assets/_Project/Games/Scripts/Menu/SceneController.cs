@@ -359,12 +359,12 @@ public class SceneController : MonoBehaviour
 
     private void  setMapPostion()
     {
-        int heighestScene = Storage.getHighestUnlockedScene();
+        int highestScene = Storage.getHighestUnlockedScene();
         if(HiddenObjectGame.scene_id >= 0)
         {
-            heighestScene = HiddenObjectGame.scene_id;
+            highestScene = HiddenObjectGame.scene_id;
         }
-        mapController.centerOnPortal(heighestScene, false);
+        mapController.centerOnPortal(highestScene, false);
     }
 
     public void onLevelStart(int a_index, float a_delay,string a_highlightItem = "")
