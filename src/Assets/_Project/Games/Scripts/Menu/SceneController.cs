@@ -59,7 +59,7 @@ public class SceneController : MonoBehaviour
             SoundController.playSound("music", 0, -1f, 2f, 0f);
         }
 
-        setMapPostion();
+        setMapPosition();
 
         if (HiddenObjectGame.lastGameWasWon)
         {
@@ -357,7 +357,7 @@ public class SceneController : MonoBehaviour
         Inst.ProgressButton.Init();
     }
 
-    private void  setMapPostion()
+    private void  setMapPosition()
     {
         int highestScene = Storage.getHighestUnlockedScene();
         if(HiddenObjectGame.scene_id >= 0)
