@@ -91,9 +91,9 @@ public class SceneController : MonoBehaviour
             HiddenObjectGame.lastGameWasWon = false;
             MapPanAndZoom.locked = false;
 
-            Mission donk = Missions.DailyMission;
-            donk.CurrentStep++;
-            missionPopup.show(donk);
+            Mission dailyMission = Missions.DailyMission;
+            dailyMission.CurrentStep++;
+            missionPopup.show(dailyMission);
         }
         else if (!_dailyRewardShown && !isTestRun)
         {
