@@ -122,8 +122,8 @@ public class SceneController : MonoBehaviour
 
     private void testPlay()
     {
-        List<Mission> le = Missions.getLandMissions(-1);
-        foreach (Mission miss in le)
+        List<Mission> landMissions = Missions.getLandMissions(-1);
+        foreach (Mission miss in landMissions)
         {
             if (!miss.IsCompleted && miss.ShouldShowOnMap)
             {
