@@ -146,7 +146,7 @@ public class SceneController : MonoBehaviour
         }
 
         int firstPort = -1;
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < Storage.sceneCount; i++)
         {
             if (Storage.isSceneLocked(i) == false)
             {
@@ -166,7 +166,7 @@ public class SceneController : MonoBehaviour
             info += "\n";
             info += "Total coins:" + Storage.Coins;
             info += "\n";
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Storage.sceneCount; i++)
             {
                 info += "Scene: " + i.ToString("D2") + " - " + Storage.getScenePlays(i);
                 info += "\n";
