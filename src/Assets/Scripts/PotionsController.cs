@@ -94,7 +94,7 @@ public class PotionsController : MonoBehaviour
 
 	public void Hide(bool a_force = false)
 	{
-		if (!!gameObject)
+		if (gameObject)
 		{
 			GetComponent<RectTransform>().DOAnchorPosY(BottomYPos, a_force ? 0 : 0.2f).SetEase(Ease.InCirc);
 		}
