@@ -59,7 +59,7 @@ public class SceneController : MonoBehaviour
             SoundController.playSound("music", 0, -1f, 2f, 0f);
         }
 
-        setMapPostion();
+        setMapPosition();
 
         if (HiddenObjectGame.lastGameWasWon)
         {
@@ -91,9 +91,9 @@ public class SceneController : MonoBehaviour
             HiddenObjectGame.lastGameWasWon = false;
             MapPanAndZoom.locked = false;
 
-            Mission donk = Missions.DailyMission;
-            donk.CurrentStep++;
-            missionPopup.show(donk);
+            Mission dailyMission = Missions.DailyMission;
+            dailyMission.CurrentStep++;
+            missionPopup.show(dailyMission);
         }
         else if (!_dailyRewardShown && !isTestRun)
         {
@@ -122,8 +122,8 @@ public class SceneController : MonoBehaviour
 
     private void testPlay()
     {
-        List<Mission> le = Missions.getLandMissions(-1);
-        foreach (Mission miss in le)
+        List<Mission> landMissions = Missions.getLandMissions(-1);
+        foreach (Mission miss in landMissions)
         {
             if (!miss.IsCompleted && miss.ShouldShowOnMap)
             {
@@ -146,7 +146,7 @@ public class SceneController : MonoBehaviour
         }
 
         int firstPort = -1;
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < Storage.sceneCount; i++)
         {
             if (Storage.isSceneLocked(i) == false)
             {
@@ -166,7 +166,7 @@ public class SceneController : MonoBehaviour
             info += "\n";
             info += "Total coins:" + Storage.Coins;
             info += "\n";
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Storage.sceneCount; i++)
             {
                 info += "Scene: " + i.ToString("D2") + " - " + Storage.getScenePlays(i);
                 info += "\n";
@@ -357,14 +357,14 @@ public class SceneController : MonoBehaviour
         Inst.ProgressButton.Init();
     }
 
-    private void  setMapPostion()
+    private void  setMapPosition()
     {
-        int heighestScene = Storage.getHighestUnlockedScene();
+        int highestScene = Storage.getHighestUnlockedScene();
         if(HiddenObjectGame.scene_id >= 0)
         {
-            heighestScene = HiddenObjectGame.scene_id;
+            highestScene = HiddenObjectGame.scene_id;
         }
-        mapController.centerOnPortal(heighestScene, false);
+        mapController.centerOnPortal(highestScene, false);
     }
 
     public void onLevelStart(int a_index, float a_delay,string a_highlightItem = "")
