@@ -9,7 +9,7 @@ public static class Storage{
 	public const int sceneCount = 20;
 	public static int setCount;
 	public static int oldSetCount;
-	private static int _energyCostPerPlay = sceneCount;
+	private static int _energyCostPerPlay = 20;
 	private static int _halfEnergyForFirstPlays = 10;
 	private static int _noInterstitialsFirstPlays = 6;
 	private static int _minutesBetweenAds = 3;
@@ -38,7 +38,7 @@ public static class Storage{
 
 	private static int _previousPrefsVersion;
 
-	public static int[] StarPoints = new int[3]{10, sceneCount, 30};
+	public static int[] StarPoints = new int[3]{10, 20, 30};
 
 	private static bool _isInitDone = false;
 
