@@ -80,10 +80,10 @@ public class Missions {
 
 	public static Mission DailyMission {
 		get {
-			int licenceSpaceIntroAmount = 2;
+			int intermezzoStepCount = 2;
 			Mission m = new Mission(Translations.translate("daily_quest_title"), 0, Storage.CurrentLand, Mission.DAILY_MISSION_ID, string.Empty);
 			m.Reward = "item:treasure_chest";
-            int stepCount = 2 + licenceSpaceIntroAmount;
+            int stepCount = 2 + intermezzoStepCount;
 			for (int i=0; i<stepCount; ++i) {
 				MissionStep ms = new MissionStep();
 				ms.item_id = string.Empty;
