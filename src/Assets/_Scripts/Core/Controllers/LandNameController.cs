@@ -49,7 +49,7 @@ public class LandNameController : MonoBehaviour
         _caption = Translations.translate("land_"+a_index, null, false);
         _index = a_index;
         bool canEnterLand = _index != Storage.CurrentLand && _index <= Storage.UnlockedLands;
-        bool wasLastLand = a_index == Storage.CurrentLand;
+        bool isCurrentLand = a_index == Storage.CurrentLand;
 
         if (canEnterLand)
         {
@@ -71,7 +71,7 @@ public class LandNameController : MonoBehaviour
 
         CanvasGroup.DOFade(1, 0.2f);
 
-        if (wasLastLand)
+        if (isCurrentLand)
         {
             CanvasGroup.DOFade(0, 0.5f).SetDelay(fadeTime);
         }
